@@ -1,4 +1,3 @@
-using GarviNix.MFTEnumeration;
 using GarviNix.Utility;
 using BriveDorModels.AdvanceFilters;
 using BriveDorModels.Backup;
@@ -21,7 +20,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using BriveDorModels.DiskImage.IDMount;
 using Sync;
 
 namespace LanvaRen.ViewModels.FolderSelection

@@ -73,7 +73,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
         public NetworkAuthenticationWindowViewModel(string serverName)
         {
             strserverName = serverName;
-            IBCOMMON = ResourceDictionary.Resources.GetResource("IBCOMMON");
+            IBCOMMON = GarviNix.AppResource.ResourceDictionary.Resources.GetResource("IBCOMMON");
             ValidateCommand = new RelayCommand((o) =>
             {
                 VaildateCredentials(o);

@@ -18,6 +18,7 @@ namespace LanvaRen.ViewModels.MessageBoxServices
         SelectiveSync=10,
         PopupForShutdown=11,
         Default=12,
-        PopupForNoInternet=13
+        PopupForNoInternet=13,
+        PopupForFolderSize=14
     }
 }

@@ -20,14 +20,14 @@ namespace LanvaRen.Views.UserControls.PopupMessageKey
 
         private void UserControl_KeyUp(object sender, KeyEventArgs e)
         {
-            // Only a MessageBoxViewModel is closed; other data contexts leave keys unhandled.
-            if (DataContext is ViewModels.MessageBoxServices.MessageBoxViewModel)
+            // Only a MessageBoxViewModelBase is closed; other data contexts leave keys unhandled.
+            if (DataContext is ViewModels.MessageBoxServices.MessageBoxViewModelBase)
             {
                 // && binds tighter than ||, so this is (Alt and O) or Enter, either of which
                 // closes the popup.
                 if ((Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt)) && Keyboard.IsKeyDown(Key.O) || e.Key == Key.Return)
                 {
-                    (DataContext as ViewModels.MessageBoxServices.MessageBoxViewModel).ClosePopUp.Execute(null);
+                    (DataContext as ViewModels.MessageBoxServices.MessageBoxViewModelBase).ClosePopUp.Execute(null);
                     Keyboard.ClearFocus();
                 }
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LanvaRen.ViewModels.Folder_Selection;
-using IDM = BrivedorPlugin;
 
 namespace LanvaRen.Views.Windows.NetworkPathBox
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using BriveDorModels;
 using LanvaRen.ViewModels.Folder_Selection;
-using IDM = BrivedorPlugin;
 namespace LanvaRen.Views.Windows.NetworkPathBox
 {
     /// <summary>

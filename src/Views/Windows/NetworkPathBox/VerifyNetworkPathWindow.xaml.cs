@@ -2,10 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using LanvaRen.Lib_Utility.Brushes;
 using LanvaRen.ViewModels.Folder_Selection;
-using LanvaRen.Util;
-using IDM = BrivedorPlugin;
 
 namespace LanvaRen.Views.Windows.NetworkPathBox
 {
