@@ -106,7 +106,9 @@ namespace LanvaRen.ViewModels.Window_Services
             // Takes a snapshot because closing a window changes app.Windows during enumeration.
             foreach (Window window in app.Windows.OfType<Window>().ToList())
             {
-                if (!ReferenceEquals(window, mainWindow))
+                // A window already closed along with its owner earlier in this loop is no longer
+                // listed; closing it again would throw and leave the windows after it open.
+                if (!ReferenceEquals(window, mainWindow) && app.Windows.OfType<Window>().Contains(window))
                 {
                     window.Close();
                 }
