@@ -247,7 +247,19 @@ namespace LanvaRen.ViewModels.Folder_Selection
                 if (System.IO.File.Exists(objUtil.APPDATA_PATH + IBCOMMON + "\\UNCIMDet.txt"))
                 {                    
                     objUtil.Read_File(objUtil.APPDATA_PATH + IBCOMMON + "\\", "UNCIMDet.txt", ref _dValue);
-                    _dValue.Split(new string[] { "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                    // The saved share paths (drive \\) fill the drop-down, each once, in the order
+                    // they were saved; SelectedIndexChanged finds their details by the same unc.
+                    foreach (string xml in _dValue.Split(new string[] { "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        if (xml.Contains("drive"))
+                        {
+                            XmlReader xmlReader = XmlReader.Create(new StringReader(xml));
+                            xmlReader.Read();
+                            string unc = xmlReader.GetAttribute("unc").Trim();
+                            if (xmlReader.GetAttribute("drive").Trim() == @"\\" && !UncPaths.Contains(unc))
+                                UncPaths.Add(unc);
+                        }
+                    }
                     string uncPathFile = objUtil.APPDATA_PATH + IBCOMMON + "\\UncPath.txt";
                     List<string> UNCItemList = null;
                     if (System.IO.File.Exists(uncPathFile))
@@ -740,8 +752,6 @@ namespace LanvaRen.ViewModels.Folder_Selection
                             xmlReader.Read();
                             string unc = xmlReader.GetAttribute("unc").Trim();
                             string drive;
-                            unc = unc.Replace("&", "&amp;");
-                            unc = unc.Replace("'", "&apos;");
                             drive = xmlReader.GetAttribute("drive").Trim();
                             // To resolve QC - 2531 IP, TS, CD backup path and INS mapping auto gets listed while edit the path.
                             if (drive.Trim() == @"\\" && unc == UncPathSelected)
@@ -842,7 +852,6 @@ namespace LanvaRen.ViewModels.Folder_Selection
                         if (xmlReader.GetAttribute("unc").Trim() != serverName)
                         {
                             string oldXMLs = "<item drive=\"" + xmlReader.GetAttribute("drive").Trim() + "\" unc=\"" + xmlReader.GetAttribute("unc").Trim() + "\" username=\"" + xmlReader.GetAttribute("username").Trim() + "\" password=\"" + xmlReader.GetAttribute("password").Trim() + "\"" + " currentuse=\"0\"/>";
-                            oldXMLs = oldXMLs.Replace("&", "&amp;");
                             oldXMLs = oldXMLs.Replace("&", "&amp;");
                             oldXMLs = oldXMLs.Replace("'", "&apos;");
                             unListedxmls += Environment.NewLine + oldXMLs;

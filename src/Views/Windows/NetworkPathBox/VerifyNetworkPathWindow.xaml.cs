@@ -125,7 +125,13 @@ namespace LanvaRen.Views.Windows.NetworkPathBox
             try
             {
                 if (VerifyNetworkPathWindowVM != null)
+                {
+                    // The combo puts the chosen item into its text only after this event, so the
+                    // item is handed to the view model before its details are looked up.
+                    if (cmbUNCPath.SelectedItem != null)
+                        VerifyNetworkPathWindowVM.UncPathSelected = cmbUNCPath.SelectedItem.ToString();
                     VerifyNetworkPathWindowVM.SelectedIndexChanged();
+                }
             }
             catch (Exception ex)
             {

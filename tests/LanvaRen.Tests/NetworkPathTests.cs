@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LanvaRen.ViewModels.Folder_Selection;
+using LanvaRen.ViewModels.FolderSelection;
+using LanvaRen.ViewModels.Utility;
+
+namespace LanvaRen.Tests
+{
+    /// <summary>
+    /// Saved network credentials (UNCIMDet.txt, UncPath.txt) written and found again by the
+    /// network dialogs' view models. VerifyNetworkPathWindowViewModel cannot be built on this
+    /// runtime (its constructor reads System.Windows.Forms.Application.StartupPath), and
+    /// MapDriveAuthWindowViewModel.AuthenticateCommandExecute takes a PasswordBox, so their
+    /// validation rules get no test here.
+    /// </summary>
+    public class NetworkPathTests
+    {
+        private static readonly string Common = TestData.AppData + "IBCOMMON\\";
+
+        public NetworkPathTests()
+        {
+            File.Delete(Common + "UNCIMDet.txt");
+            File.Delete(Common + "UncPath.txt");
+        }
+
+        /// <summary>
+        /// NetworkWindowViewModel keeps what SelectCommandExecute found in private fields only.
+        /// </summary>
+        private static (string user, string password) Select(string path)
+        {
+            var vm = new NetworkWindowViewModel();
+            vm.SelectCommandExecute(path);
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            return ((string)typeof(NetworkWindowViewModel).GetField("usrNme", flags).GetValue(vm),
+                    (string)typeof(NetworkWindowViewModel).GetField("paswrd", flags).GetValue(vm));
+        }
+
+        [Theory]
+        [InlineData(@"\\srv\share\dir", @"\\srv\share", true)]  // share item, drive \\
+        [InlineData(@"\\host", @"\\host\data", true)]           // server-only item, drive *
+        [InlineData(@"\\srv\backup.img", @"\\srv\backup.img", false)] // image files are not saved
+        public void SavedCredentialsAreFoundAgainForThePathsServer(string saved, string selected, bool found)
+        {
+            new NetworkWindowViewModel().SaveMapDetails(saved, @"dom\user", "p&ss'word", "Network");
+
+            var (user, password) = Select(selected);
+
+            Assert.Equal(found ? @"dom\user" : null, user);
+            Assert.Equal(found ? "p&ss'word" : null, password);
+        }
+
+        [Theory]
+        [InlineData(false, @"\\srv\share\")]
+        [InlineData(true, "")]
+        public void OnlyANewlyAddedPathJoinsTheTreesPathList(bool isOpen, string expectedList)
+        {
+            new NetworkWindowViewModel().SaveMapDetails(@"\\srv\share\dir", "user", "pw", "Network", isOpen);
+
+            Assert.Equal(expectedList, File.ReadAllText(Common + "UncPath.txt"));
+        }
+
+        [Fact]
+        public void SavingAgainKeepsOtherEntriesIntactAndReplacesTheSameShare()
+        {
+            var vm = new NetworkWindowViewModel();
+            vm.SaveMapDetails(@"\\srv\a&b's", "x&y", "one", "Network");
+            vm.SaveMapDetails(@"\\other\share", "u2", "two", "Network");
+            vm.SaveMapDetails(@"\\other\share", "u3", "three", "Network");
+
+            Assert.Equal(("x&y", "one"), Select(@"\\srv\a&b's"));
+            Assert.Equal(("u3", "three"), Select(@"\\other\share"));
+            string[] lines = File.ReadAllLines(Common + "UNCIMDet.txt");
+            Assert.Equal(2, lines.Length);
+            Assert.Contains(@"unc=""\\srv\a&amp;b&apos;s"" username=""x&amp;y""", lines[1]);
+            Assert.Equal(@"\\srv\a&b's\;\\other\share\", File.ReadAllText(Common + "UncPath.txt"));
+        }
+
+        [Theory]
+        [InlineData(@"\\srv\share\dir", true)]  // found by the path
+        [InlineData(@"\\srv\other", true)]      // found by the server alone
+        [InlineData(@"\\elsewhere\share", false)]
+        public void MapDriveLoginComesBackWithTheSavedUserAndPassword(string uncPath, bool found)
+        {
+            new NetworkWindowViewModel().SaveMapDetails(@"\\srv\share", @"dom\user", "pw", "Network");
+            var vm = new MapDriveAuthWindowViewModel("Z:", uncPath, false);
+            string password = null;
+            vm.UpdatePassword += p => password = p;
+
+            vm.DiskImageMapDetails_Load();
+
+            Assert.Equal(found ? @"dom\user" : null, vm.Username);
+            Assert.Equal(found ? "pw" : null, password);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async System.Threading.Tasks.Task CheckDirectoryExistsAnswersForAFolder(bool exists)
+        {
+            string folder = TestData.AppData + (exists ? "" : "missing-" + Guid.NewGuid().ToString("N"));
+
+            var result = await CheckMapDrive.CheckDirectoryExistsAsync(folder, 5000);
+
+            Assert.Equal((exists, false), result);
+        }
+    }
+}
