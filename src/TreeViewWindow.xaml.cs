@@ -279,6 +279,7 @@ namespace LanvaRen
             this.TreeNodes = new List<DirectoryNodeViewModel> { root };
             this.windowContext.FileSelectionChangedEvent += UpdateSelectedItems;
             this.windowContext.CloseWindowEvent += CloseWindow;
+            this.windowContext.TreeViewItemModificationReceived += vm_TreeViewItemModificationReceived;
 
             root.TreeLoadingStatusChangedEvent += SetTreeLoadingState;
             root.NetworkNodeSelectedEvent += SetNetworkVerifyLink;
@@ -288,6 +289,7 @@ namespace LanvaRen
             this.windowContext.IsOkButtonEnabled = (treeBuilder.GetSelectedList() == null || treeBuilder.GetSelectedList()?.Count == 0) ? false : true;
 
             DataContext = this.windowContext;
+            root.IsExpanded = true;
             CustomTree.DataContext = TreeNodes;
         }
 

@@ -287,7 +287,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             // inherit it from their parent.
             IsNetworkComputer = parentNode == null || parentNode.Name == "This PC" ? isNetworkComputer : parentNode.IsNetworkComputer;
             //If  SelectionType as Backup and BackupDestinationWithoutNetwork only local drives are visible
-            if (fileSelection == FileSelectionType.BackupDestination || fileSelection == FileSelectionType.BackupDestination)
+            if (fileSelection == FileSelectionType.BackupDestination || fileSelection == FileSelectionType.BackupDestinationWithoutNetwork)
             {
                 // In backup-destination browsing, local paths can be seen but not expanded. Only
                 // UNC paths and network computers can be opened.
@@ -833,7 +833,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                     {
                         _isContextMenuDisabled = value;
                     }
-                    RaisePropertyChanged("_isContextMenuDisabled");
+                    RaisePropertyChanged("IsContextMenuDisabled");
                 }
             }
         }
@@ -849,7 +849,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                 if (value != showNetworkNode)
                 {
                     showNetworkNode = value;
-                    RaisePropertyChanged("showNetworkNode");
+                    RaisePropertyChanged("ShowNetworkNode");
                 }
             }
         }
