@@ -265,11 +265,6 @@ namespace IDComponent.Utility
         {
             Write_Trace("Util.ShutdownSystem: shutdown requested");
         }
-
-        public void WriteTrace(string text)
-        {
-            Write_Trace(text);
-        }
         #endregion
     }
 }

@@ -496,7 +496,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             }
         }
 
-        private static List<string> _selectedList;
+        private static List<string> _selectedList = new List<string>();
 
         public static List<string> SelectedList
         {

@@ -259,7 +259,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                 // Any exception ends up here; listeners get false unless the connection had
                 // already succeeded.
                 NetworkWindowAuthentication?.Invoke(connected);
-                ObjUtil.WriteTrace("Exception occured inside VaildateCredentials");
+                ObjUtil.Write_Trace("Exception occured inside VaildateCredentials");
             }
         }
 
