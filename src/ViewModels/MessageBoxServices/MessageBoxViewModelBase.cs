@@ -33,7 +33,7 @@ namespace LanvaRen.ViewModels.MessageBoxServices
             UserDialogResult = PopupResult.CANCEL;
             ClosePopUp = new RelayCommand(o => ClosePopUpExecute(o), o => true);
             CancelCommand = new RelayCommand(o => SetResultAndClose(PopupResult.NO), o => true);
-            CloseUpgradeContinuePopUp = new RelayCommand(o => SetResultAndClose(IsTrue(o) ? PopupResult.Upgrade : PopupResult.Continue), o => true);
+            CloseUpgradeContinuePopUp = new RelayCommand(o => SetResultAndClose(o as string == "true" ? PopupResult.Upgrade : PopupResult.Continue), o => true);
             Locate = new RelayCommand(o => SetResultAndClose(PopupResult.Locate), o => true);
             ViewLog = new RelayCommand(o => SetResultAndClose(PopupResult.VIEWLOG), o => true);
         }
@@ -132,11 +132,6 @@ namespace LanvaRen.ViewModels.MessageBoxServices
             {
                 SetResultAndClose(PopupResult.OK);
             }
-        }
-
-        private static bool IsTrue(object parameter)
-        {
-            return parameter as string == "true";
         }
 
         private void SetResultAndClose(PopupResult result)
