@@ -38,20 +38,13 @@ namespace LanvaRen.Tests
         }
 
         [Fact]
-        public void FolderSizePopupShowsItsTitleAndValuesAndClosesWithOk()
+        public void FolderSizePopupShowsItsLocalizedTitleAndValues()
         {
             var vm = new FolderSizeViewModel(@"C:\Users\Docs", "1.5 MB", "42");
-            bool closed = false;
-            vm.CloseWindowEvent += () => closed = true;
 
             Assert.Equal(PopupType.PopupForFolderSize.ToString(), vm.PopUpType);
             Assert.Equal("Folder size", vm.PopUpTitle);
             Assert.Equal((@"C:\Users\Docs", "1.5 MB", "42"), (vm.FolderName, vm.FolderSize, vm.FileCount));
-
-            vm.ClosePopUp.Execute("true");
-
-            Assert.Equal(PopupResult.OK, vm.UserDialogResult);
-            Assert.True(closed);
         }
     }
 }

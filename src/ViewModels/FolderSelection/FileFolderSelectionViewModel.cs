@@ -126,7 +126,7 @@ namespace BriveDor.ViewModels.FolderSelection
 
         #region Methods
         /// <summary>
-        /// Enter acts as OK, R as Restore and Escape as Cancel.
+        /// Enter acts as OK and R as Restore while OK is enabled; Escape acts as Cancel.
         /// </summary>
         public void HandleKeyDown(object sender, Key key)
         {
@@ -134,7 +134,7 @@ namespace BriveDor.ViewModels.FolderSelection
             {
                 OkCommand.Execute(null);
             }
-            else if (key == Key.R)
+            else if (key == Key.R && IsOkButtonEnabled)
             {
                 RestoreCommand.Execute(null);
             }

@@ -12,7 +12,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
 {
     /// <summary>
     /// Asks for the credentials of a mapped drive's network path, connects to that path and saves
-    /// the credentials to UNCIMDet.txt as the other network dialogs do.
+    /// the credentials (UNCIMDet.txt, UncPath.txt) as the other network dialogs do.
     /// </summary>
     public class MapDriveAuthWindowViewModel : BaseViewModel
     {
@@ -20,11 +20,6 @@ namespace LanvaRen.ViewModels.Folder_Selection
 
         private readonly string driveLetter;
         private string uncPath;
-        /// <summary>
-        /// False when the dialog reconnects an existing destination (WindowService); such a path is
-        /// saved as opened and not added again to the network path list.
-        /// </summary>
-        private readonly bool isAdvanceScreen;
         private Thread loadThread;
         private bool isErrorMessageVisible;
         private bool connectingLabelVisible;
@@ -83,7 +78,6 @@ namespace LanvaRen.ViewModels.Folder_Selection
         {
             this.driveLetter = driveLetter;
             this.uncPath = uncPath;
-            this.isAdvanceScreen = isAdvanceScreen;
             AuthenticateCommand = new RelayCommand(o => AuthenticateCommandExecute(o), o => !ConnectingLabelVisible);
         }
 
@@ -209,7 +203,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                 {
                     ObjUtil.newPathUNC = newUncPath;
                     ObjUtil.Write_UITrace("Connected to the server: " + newUncPath);
-                    new NetworkWindowViewModel().SaveMapDetails(uncPath, strUsername, password, "Network", !isAdvanceScreen);
+                    new NetworkWindowViewModel().SaveMapDetails(uncPath, strUsername, password, "Network", false);
                     ConnectingLabelVisible = false;
                     CloseWindow?.Invoke(true);
                 }

@@ -53,8 +53,8 @@ namespace LanvaRen.Views.UserControls.Activity_Log
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // Keys are sort member paths and values are column indexes in the grid;
-                        // index 0 is the unsortable icon column and index 7 (the check box) has no
-                        // entry, so its arrow is never set here.
+                        // index 0 is the unsortable icon column and index 7 (ID) has no entry, so
+                        // its arrow is never set here.
                         var Headernames = new Dictionary<string, int> {
                         { "Operation", 1 },
                         { "BackupSetName", 2 },
