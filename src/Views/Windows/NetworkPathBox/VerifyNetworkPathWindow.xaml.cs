@@ -291,5 +291,14 @@ namespace LanvaRen.Views.Windows.NetworkPathBox
                 passwordBox.Password = passwordVisibleBox.Text;
             }
         }
+
+        private void EyeToggle_Click(object sender, RoutedEventArgs e)
+        {
+            // Shows the plain text copy in place of the password box; the handlers above keep the
+            // two in step in the direction of the one shown.
+            isEyeVisible = ((CheckBox)sender).IsChecked == true;
+            passwordVisibleBox.Visibility = isEyeVisible ? Visibility.Visible : Visibility.Collapsed;
+            passwordBox.Visibility = isEyeVisible ? Visibility.Collapsed : Visibility.Visible;
+        }
     }
 }
