@@ -28,7 +28,7 @@ namespace GarviNix.Utility
         #region Members
         internal const string DataFolderVariable = "LANVAREN_APPDATA";
         private const string UITraceFile = "UITrace.log";
-        private const string TraceFile = "Trace.log";
+        internal const string TraceFile = "Trace.log";
         private static readonly object traceLock = new object();
         private readonly string profileName;
 

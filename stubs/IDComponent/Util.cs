@@ -131,7 +131,7 @@ namespace IDComponent.Utility
             }
             catch (Exception ex)
             {
-                AppendTrace(GetAppDataPath(), "Trace.log", null, "Util.DeleteFileEx: " + path + ": " + ex.Message);
+                AppendTrace(GetAppDataPath(), TraceFile, null, "Util.DeleteFileEx: " + path + ": " + ex.Message);
             }
         }
 
