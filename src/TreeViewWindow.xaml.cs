@@ -609,6 +609,11 @@ namespace LanvaRen
         {
             try
             {
+                // Keys typed into a text box, such as the tree's new-folder name, stay with that box.
+                if (e.OriginalSource is TextBox)
+                {
+                    return;
+                }
                 if (e.Key == Key.Up || e.Key == Key.Down)
                 {
                     UpDownKeyPressed = true;
