@@ -28,6 +28,8 @@ namespace BriveDorModels.ActivityLog
 
         public int ImageIndex { get; set; }
 
+        public string BackupRestoreID { get; set; }
+
         /// <summary>
         /// Marked in the list for delete or archive.
         /// </summary>

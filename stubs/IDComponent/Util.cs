@@ -200,9 +200,10 @@ namespace IDComponent.Utility
         }
 
         /// <summary>
-        /// The first saved map details (UNCIMDet.txt) for uncPath, or null. drive, when not empty,
-        /// must equal the item's drive. exactMatch: only an item for that very path; else also the
-        /// item whose share holds the path, or whose server is the given name (e.g. "srv").
+        /// The saved map details (UNCIMDet.txt) for uncPath, or null. drive, when not empty, must
+        /// equal the item's drive. exactMatch: only an item for that very path; else the item for
+        /// the path itself, then the longest saved path that holds it, then an item whose server is
+        /// the given name (e.g. "srv"); among equals the first in the file, the newest.
         /// decryptPassword: Password as plain text, else as stored.
         /// </summary>
         public MapDriveUNCInfo ReadMapInformation(string drive, string uncPath, bool exactMatch, bool decryptPassword)
@@ -214,6 +215,8 @@ namespace IDComponent.Utility
             }
             string content = string.Empty;
             Read_File(APPDATA_PATH + ResourceDictionary.Resources.GetResource("IBCOMMON") + "\\", "UNCIMDet.txt", ref content);
+            MapDriveUNCInfo best = null;
+            int bestRank = -1;
             foreach (string line in content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 if (!line.Contains("drive"))
@@ -230,16 +233,26 @@ namespace IDComponent.Utility
                     {
                         continue;
                     }
-                    bool match = string.Equals(stored, wanted, StringComparison.OrdinalIgnoreCase);
-                    if (!match && !exactMatch)
+                    // The path itself ranks above every holder, a longer holder above a shorter one,
+                    // and a holder above an item found by its server name alone.
+                    int rank = -1;
+                    if (string.Equals(stored, wanted, StringComparison.OrdinalIgnoreCase))
                     {
-                        match = wanted.StartsWith(stored + "\\", StringComparison.OrdinalIgnoreCase)
-                            || string.Equals(stored.Split('\\')[0], wanted, StringComparison.OrdinalIgnoreCase);
+                        rank = int.MaxValue;
                     }
-                    if (match)
+                    else if (!exactMatch && wanted.StartsWith(stored + "\\", StringComparison.OrdinalIgnoreCase))
+                    {
+                        rank = stored.Length;
+                    }
+                    else if (!exactMatch && string.Equals(stored.Split('\\')[0], wanted, StringComparison.OrdinalIgnoreCase))
+                    {
+                        rank = 0;
+                    }
+                    if (rank > bestRank)
                     {
                         string password = reader.GetAttribute("password")?.Trim() ?? string.Empty;
-                        return new MapDriveUNCInfo
+                        bestRank = rank;
+                        best = new MapDriveUNCInfo
                         {
                             UNCPath = unc,
                             UserName = reader.GetAttribute("username")?.Trim() ?? string.Empty,
@@ -248,7 +261,7 @@ namespace IDComponent.Utility
                     }
                 }
             }
-            return null;
+            return best;
         }
         #endregion
 

@@ -78,12 +78,17 @@ namespace LanvaRen.Tests
         }
 
         [Theory]
-        [InlineData(@"\\srv\share\dir", true)]  // found by the path
-        [InlineData(@"\\srv\other", true)]      // found by the server alone
-        [InlineData(@"\\elsewhere\share", false)]
-        public void MapDriveLoginComesBackWithTheSavedUserAndPassword(string uncPath, bool found)
+        [InlineData(@"\\srv\share\dir", false, true)]  // found by the path
+        [InlineData(@"\\srv\share", true, true)]       // the share's own login, not its server's newer System one
+        [InlineData(@"\\srv\other", false, true)]      // found by the server alone
+        [InlineData(@"\\elsewhere\share", false, false)]
+        public void MapDriveLoginComesBackWithTheSavedUserAndPassword(string uncPath, bool serverSavedAfter, bool found)
         {
             new NetworkWindowViewModel().SaveMapDetails(@"\\srv\share", @"dom\user", "pw", "Network");
+            if (serverSavedAfter)
+            {
+                new NetworkWindowViewModel().SaveMapDetails(@"\\srv", "System", "System", "Network");
+            }
             var vm = new MapDriveAuthWindowViewModel("Z:", uncPath, false);
             string password = null;
             vm.UpdatePassword += p => password = p;
