@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
 using LanvaRen.ViewModels.Folder_Selection;
 using LanvaRen.ViewModels.FolderSelection;
 using LanvaRen.ViewModels.Utility;
@@ -61,20 +63,46 @@ namespace LanvaRen.Tests
             Assert.Equal(expectedList, File.ReadAllText(Common + "UncPath.txt"));
         }
 
+        /// <summary>
+        /// A user name with a double quote, and an earlier entry saved without a user name, must
+        /// not stop a save or lose the entries already saved.
+        /// </summary>
         [Fact]
         public void SavingAgainKeepsOtherEntriesIntactAndReplacesTheSameShare()
         {
+            File.WriteAllText(Common + "UNCIMDet.txt", @"<item drive=""\\"" unc=""\\old\share"" password=""pw"" currentuse=""1""/>", Encoding.Unicode);
             var vm = new NetworkWindowViewModel();
-            vm.SaveMapDetails(@"\\srv\a&b's", "x&y", "one", "Network");
+            vm.SaveMapDetails(@"\\srv\a&b's", "x&\"y", "one", "Network");
             vm.SaveMapDetails(@"\\other\share", "u2", "two", "Network");
             vm.SaveMapDetails(@"\\other\share", "u3", "three", "Network");
 
-            Assert.Equal(("x&y", "one"), Select(@"\\srv\a&b's"));
+            Assert.Equal(("x&\"y", "one"), Select(@"\\srv\a&b's"));
             Assert.Equal(("u3", "three"), Select(@"\\other\share"));
             string[] lines = File.ReadAllLines(Common + "UNCIMDet.txt");
-            Assert.Equal(2, lines.Length);
-            Assert.Contains(@"unc=""\\srv\a&amp;b&apos;s"" username=""x&amp;y""", lines[1]);
+            Assert.Equal(3, lines.Length);
+            Assert.Contains(@"unc=""\\srv\a&amp;b&apos;s"" username=""x&amp;&quot;y""", lines[1]);
+            Assert.Contains(@"unc=""\\old\share"" username=""""", lines[2]);
             Assert.Equal(@"\\srv\a&b's\;\\other\share\", File.ReadAllText(Common + "UncPath.txt"));
+        }
+
+        /// <summary>
+        /// The network path window's own save (type IP), reached without its constructor, which
+        /// needs Windows Forms: entries saved earlier are written back escaped once.
+        /// </summary>
+        [Fact]
+        public void NetworkPathWindowSaveKeepsEarlierEntriesReadable()
+        {
+            var vm = (VerifyNetworkPathWindowViewModel)RuntimeHelpers.GetUninitializedObject(typeof(VerifyNetworkPathWindowViewModel));
+            vm.IBCOMMON = "IBCOMMON";
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(VerifyNetworkPathWindowViewModel).GetField("objUtil", flags).SetValue(vm, new IDComponent.Utility.Util(TestData.AppData, ""));
+            MethodInfo save = typeof(VerifyNetworkPathWindowViewModel).GetMethod("SaveMapDetails", flags);
+
+            save.Invoke(vm, new object[] { @"\\srv\a&b", "x&\"y", "one", "IP" });
+            save.Invoke(vm, new object[] { @"\\other\share", "u2", "two", "IP" });
+
+            Assert.Equal(("x&\"y", "one"), Select(@"\\srv\a&b"));
+            Assert.Equal(("u2", "two"), Select(@"\\other\share"));
         }
 
         [Theory]

@@ -140,23 +140,20 @@ namespace LanvaRen.ViewModels.FolderSelection
                     else
                         sDriveType = "*";
                     spwd = IDComponent.Utility.Util.EncryptPwd(strPassword);
-                    objinputxml = "<item drive=\"" + sDriveType + "\" unc=\"" + sUNCPath + "\" username=\"" + strUsername + "\" password=\"" + spwd + "\" currentuse=\"1\"/>";
-                    // Only ampersand and apostrophe are escaped; a double quote in the user name
-                    // would still end the attribute early.
-                    objinputxml = objinputxml.Replace("&", "&amp;");
-                    objinputxml = objinputxml.Replace("'", "&apos;");
+                    // Each value is escaped on its own, so quotes and angle brackets in a user
+                    // name stay inside its attribute.
+                    objinputxml = "<item drive=\"" + sDriveType + "\" unc=\"" + DirectoryHelper.EscapeAttribute(sUNCPath) + "\" username=\"" + DirectoryHelper.EscapeAttribute(strUsername) + "\" password=\"" + spwd + "\" currentuse=\"1\"/>";
                     objinputxml1 = objinputxml;
                     oUncXml = AppPath + IBCOMMON + "\\" + "UNCIMDet.txt";
                     szimFilelist = ObjUtil.APPDATA_PATH + IBCOMMON + "\\" + "UncPath.txt";
-                    // Both files are read into memory before deletion, because they are written
-                    // again from scratch below.
+                    // Both files are read into memory here and each is deleted only just before
+                    // it is written again, so an error in between leaves the saved entries as
+                    // they were.
                     if (File.Exists(oUncXml))
                     {
                         ObjUtil.Write_UITrace("NetworkPathForBrowser.SaveMapDetails: Deleting file: " + oUncXml);
                         ObjUtil.Read_File(ObjUtil.APPDATA_PATH + IBCOMMON + "\\", "UNCIMDet.txt", ref szUNCContent);
                         ObjUtil.Read_File(ObjUtil.APPDATA_PATH + IBCOMMON + "\\", "UncPath.txt", ref szUNCimFilelist);
-                        Util.DeleteFileEx(oUncXml);
-                        Util.DeleteFileEx(szimFilelist);
                     }
                     string[] Uncimdetails = szUNCContent.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     List<string> lstimpath = new List<string>(szUNCimFilelist.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
@@ -170,6 +167,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                             lstimpath.Add(sUNCPath.EndsWith("\\") ? sUNCPath : sUNCPath + "\\");
                         }
                     }
+                    Util.DeleteFileEx(szimFilelist);
                     ObjUtil.WriteFile_Append(ObjUtil.APPDATA_PATH + IBCOMMON + "\\", "UncPath.txt", string.Join(";", lstimpath), Encoding.Unicode, false);
                     foreach (string imdetails in Uncimdetails)
                     {
@@ -179,14 +177,13 @@ namespace LanvaRen.ViewModels.FolderSelection
                             reader.Read();
                             // The old entry for this path is dropped here so it is not listed
                             // twice; only an exact, case-insensitive match of the trimmed unc
-                            // against serverName drops it.
-                            if (reader.GetAttribute("unc").ToLower().Trim() != serverName.ToLower())
+                            // against the new entry's unc (server and share) drops it.
+                            if (reader.GetAttribute("unc")?.ToLower().Trim() != sUNCPath.ToLower())
                             {
                                 // The stored password is copied still encrypted; attribute values
-                                // come back unescaped from the reader and are escaped again below.
-                                string encryptedpwd = "<item drive=\"" + reader.GetAttribute("drive").Trim() + "\" unc=\"" + reader.GetAttribute("unc").Trim() + "\" username=\"" + reader.GetAttribute("username").Trim() + "\" password=\"" + reader.GetAttribute("password").Trim() + "\" currentuse=\"0\"/>";
-                                encryptedpwd = encryptedpwd.Replace("&", "&amp;");
-                                encryptedpwd = encryptedpwd.Replace("'", "&apos;");
+                                // come back unescaped from the reader and are escaped again here.
+                                // A missing attribute is written back empty.
+                                string encryptedpwd = "<item drive=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("drive")?.Trim()) + "\" unc=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("unc")?.Trim()) + "\" username=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("username")?.Trim()) + "\" password=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("password")?.Trim()) + "\" currentuse=\"0\"/>";
                                 objinputxml1 += Environment.NewLine + encryptedpwd;
                             }
                         }
@@ -197,6 +194,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                     {
                         objinputxml1 = objinputxml;
                     }
+                    Util.DeleteFileEx(oUncXml);
                     ObjUtil.WriteFile_Append(AppPath + IBCOMMON + "\\", "UNCIMDet.txt", objinputxml1, Encoding.Unicode, false);
                     ObjUtil.Write_Trace("NetworkView.SaveMapDetails: Details saved to file " + oUncXml);
                 }

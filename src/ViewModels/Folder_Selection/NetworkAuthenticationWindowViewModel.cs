@@ -102,9 +102,9 @@ namespace LanvaRen.ViewModels.Folder_Selection
             {
                 if (loadThread != null && loadThread.IsAlive)
                 {
-                    // The marker must be written after the abort so the polling loop in
-                    // VaildateCredentials sees it and returns instead of reading a result the
-                    // aborted worker never set.
+                    // The marker tells the polling loop in VaildateCredentials to stop waiting;
+                    // once the aborted worker has ended that loop on its own, closed (set below)
+                    // keeps it from reading a result the worker never set.
                     loadThread.Abort();
                     System.Windows.Forms.Application.DoEvents();
                     SecureFile.WriteAllText(ObjUtil.APPDATA_PATH + IBCOMMON + "\\MapTrmn.txt", ("3"));
@@ -124,7 +124,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
         /// </summary>
         private void VaildateCredentials(object obj)
         {
-            bool connected = false;
+            bool connected = false, notified = false;
             try
             {
                 if (obj != null)
@@ -220,7 +220,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                     }
 
                     // On cancel the controls are left disabled, since the window is being closed.
-                    if (Connectionstatus)
+                    if (Connectionstatus || closed)
                     {
                         Thread.Sleep(100);
                         System.Windows.Forms.Application.DoEvents();
@@ -238,6 +238,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                         // connected already true.
                         updateSuccess.Invoke(true);
                         NetworkWindowAuthentication?.Invoke(true);
+                        notified = true;
                         ValidateButtonEnabled = true;
                         // Mapping details are saved only after listeners are told of success, so a
                         // failure while saving does not undo the connection.
@@ -254,12 +255,13 @@ namespace LanvaRen.ViewModels.Folder_Selection
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 // Any exception ends up here; listeners get false unless the connection had
-                // already succeeded.
-                NetworkWindowAuthentication?.Invoke(connected);
-                ObjUtil.Write_Trace("Exception occured inside VaildateCredentials");
+                // already succeeded, and are told only once.
+                if (!notified)
+                    NetworkWindowAuthentication?.Invoke(connected);
+                ObjUtil.Write_Trace("Exception occured inside VaildateCredentials: " + ex.Message);
             }
         }
 

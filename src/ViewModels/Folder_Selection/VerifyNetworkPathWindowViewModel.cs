@@ -284,7 +284,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                         {
                             // Stored details are shown only when their path is also listed in
                             // UncPath.txt, which stores entries with a trailing backslash.
-                            if (UNCItemList.Contains(UNC_Json_Existing_Drive?.UNCPath + "\\"))
+                            if (UNCItemList != null && UNCItemList.Contains(UNC_Json_Existing_Drive?.UNCPath + "\\"))
                             {
                                 UNCPath = UNC_Json_Existing_Drive.UNCPath.Trim();
                                 Username = UNC_Json_Existing_Drive.UserName.Trim();
@@ -804,24 +804,18 @@ namespace LanvaRen.ViewModels.Folder_Selection
                 }
                 pwd = IDComponent.Utility.Util.EncryptPwd(strPassword);
                 // The new entry is written first with currentuse 1. The password is encrypted
-                // before it is stored.
-                unListedxmls = "<item drive=\"" + strDriveValue + "\" unc=\"" + serverName + "\" username=\"" + strUsername + "\" password=\"" + pwd + "\"" + " currentuse=\"1\"/>";
-                // Ampersands and apostrophes are escaped before the line is saved, so the stored
-                // lines can be read back with XmlReader.
-                unListedxmls = unListedxmls.Replace("&", "&amp;");
-
-                unListedxmls = unListedxmls.Replace("'", "&apos;");
+                // before it is stored. Each value is escaped on its own, so the stored lines can
+                // be read back with XmlReader.
+                unListedxmls = "<item drive=\"" + strDriveValue + "\" unc=\"" + DirectoryHelper.EscapeAttribute(serverName) + "\" username=\"" + DirectoryHelper.EscapeAttribute(strUsername) + "\" password=\"" + pwd + "\"" + " currentuse=\"1\"/>";
                 FilePath = objUtil.APPDATA_PATH + IBCOMMON + "\\" + "UNCIMDet.txt";
                 FilePath1 = objUtil.APPDATA_PATH + IBCOMMON + "\\" + "UncPath.txt";
-                // Both files are read before being deleted and fully rewritten below. If the write
-                // fails after the delete, the earlier entries are lost.
+                // Both files are read here and fully rewritten below; each is deleted only just
+                // before it is written, so an error in between leaves the earlier entries.
                 if (System.IO.File.Exists(FilePath))
                 {
                     objUtil.Write_UITrace("NetworkPathForBrowser.SaveMapDetails: Deleting file: " + FilePath);
                     objUtil.Read_File(objUtil.APPDATA_PATH + IBCOMMON + "\\", "UNCIMDet.txt", ref oldXML);
                     objUtil.Read_File(objUtil.APPDATA_PATH + IBCOMMON + "\\", "UncPath.txt", ref uncPathFile);
-                    IDComponent.Utility.Util.DeleteFileEx(FilePath);
-                    IDComponent.Utility.Util.DeleteFileEx(FilePath1);
                 }
                 string[] gridItemValues = oldXML.Split(new string[] { "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
                 List<string> UNCItemList = new List<string>(uncPathFile.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries));
@@ -839,6 +833,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                         UNCItemList.Add(newPath.EndsWith("\\") ? newPath : newPath + "\\");
                     }
                 }
+                IDComponent.Utility.Util.DeleteFileEx(FilePath1);
                 objUtil.WriteFile_Append(objUtil.APPDATA_PATH + IBCOMMON + "\\", "UncPath.txt", string.Join(";", UNCItemList), new System.Text.UnicodeEncoding(), false);
                 foreach (string gridItemValue in gridItemValues)
                 {
@@ -848,16 +843,15 @@ namespace LanvaRen.ViewModels.Folder_Selection
                         xmlReader.Read();
                         // Any old entry for the same normalized server and share is dropped, so
                         // each path appears once. All other entries are kept but marked currentuse
-                        // 0.
-                        if (xmlReader.GetAttribute("unc").Trim() != serverName)
+                        // 0, a missing attribute written back empty.
+                        if (xmlReader.GetAttribute("unc")?.Trim() != serverName)
                         {
-                            string oldXMLs = "<item drive=\"" + xmlReader.GetAttribute("drive").Trim() + "\" unc=\"" + xmlReader.GetAttribute("unc").Trim() + "\" username=\"" + xmlReader.GetAttribute("username").Trim() + "\" password=\"" + xmlReader.GetAttribute("password").Trim() + "\"" + " currentuse=\"0\"/>";
-                            oldXMLs = oldXMLs.Replace("&", "&amp;");
-                            oldXMLs = oldXMLs.Replace("'", "&apos;");
+                            string oldXMLs = "<item drive=\"" + DirectoryHelper.EscapeAttribute(xmlReader.GetAttribute("drive")?.Trim()) + "\" unc=\"" + DirectoryHelper.EscapeAttribute(xmlReader.GetAttribute("unc")?.Trim()) + "\" username=\"" + DirectoryHelper.EscapeAttribute(xmlReader.GetAttribute("username")?.Trim()) + "\" password=\"" + DirectoryHelper.EscapeAttribute(xmlReader.GetAttribute("password")?.Trim()) + "\"" + " currentuse=\"0\"/>";
                             unListedxmls += Environment.NewLine + oldXMLs;
                         }
                     }
                 }
+                IDComponent.Utility.Util.DeleteFileEx(FilePath);
                 objUtil.WriteFile_Append(objUtil.APPDATA_PATH + IBCOMMON + "\\", "UNCIMDet.txt", unListedxmls, new System.Text.UnicodeEncoding(), false);
                 objUtil.Write_UITrace("NetworkPathBroswer.SaveMapDetails: Saving details to file " + FilePath);
             }

@@ -119,7 +119,7 @@ namespace LanvaRen.ViewModels.Utility
             }
         }
 
-        private static string EscapeAttribute(string value)
+        internal static string EscapeAttribute(string value)
         {
             return System.Security.SecurityElement.Escape(value);
         }

@@ -76,14 +76,16 @@ namespace LanvaRen.Views.Windows.NetworkPathBox
         {
             try
             {
-                ((MapDriveAuthWindowViewModel)this.DataContext).DiskImageMapDetails_Load();
                 // Captured here rather than in the constructor, where
-                // SynchronizationContext.Current may not yet be the dispatcher's.
+                // SynchronizationContext.Current may not yet be the dispatcher's, and before the
+                // load, so a failing load still lets the view model close the window.
                 synchronizationContext = SynchronizationContext.Current;
+                ((MapDriveAuthWindowViewModel)this.DataContext).DiskImageMapDetails_Load();
                 UserNameField.Focus();
             }
             catch (Exception ex)
             {
+                ((MapDriveAuthWindowViewModel)this.DataContext).ObjUtil.Write_UITrace("Error in MapDriveAuthWindow.Window_Loaded: " + ex.Message);
             }
         }
 
@@ -158,7 +160,7 @@ namespace LanvaRen.Views.Windows.NetworkPathBox
             }
             catch (Exception ex)
             {
-
+                ((MapDriveAuthWindowViewModel)this.DataContext).ObjUtil.Write_UITrace("Error in MapDriveAuthWindow.Window_KeyDown: " + ex.Message);
             }
         }
 

@@ -223,6 +223,7 @@ namespace LanvaRen.Views.Windows.NetworkPathBox
             }
             catch (Exception ex)
             {
+                VerifyNetworkPathWindowVM.ObjUtil.Write_UITrace("Error in VerifyNetworkPathWindow.Window_PreviewKeyDown: " + ex.ToString());
             }
         }
         private void cmbUNCPath_TextChanged(object sender, TextChangedEventArgs e)
