@@ -619,20 +619,21 @@ namespace LanvaRen
                     UpDownKeyPressed = true;
                 }
                 //bug #11477: shortcut keys for folder-file selection screen
-                else if (Keyboard.IsKeyDown(Key.System) && Keyboard.IsKeyDown(Key.O) || e.Key == Key.Enter)
+                // While Alt is held WPF reports e.Key as Key.System.
+                else if (e.Key == Key.System && Keyboard.IsKeyDown(Key.O) || e.Key == Key.Enter)
                 {
                     if (!windowContext.IsRestoreButtonVisible)
                         windowContext.HandleKeyDown(sender, Key.Enter);
 
                     e.Handled = true;
                 }
-                else if (Keyboard.IsKeyDown(Key.System) && Keyboard.IsKeyDown(Key.R))
+                else if (e.Key == Key.System && Keyboard.IsKeyDown(Key.R))
                 {
                     if (windowContext.IsRestoreButtonVisible)
                         windowContext.HandleKeyDown(sender, Key.R);
                     e.Handled = true;
                 }
-                else if (Keyboard.IsKeyDown(Key.System) && Keyboard.IsKeyDown(Key.C) || e.Key == Key.Escape)
+                else if (e.Key == Key.System && Keyboard.IsKeyDown(Key.C) || e.Key == Key.Escape)
                 {
                     windowContext.HandleKeyDown(sender, Key.Escape);
                     e.Handled = true;

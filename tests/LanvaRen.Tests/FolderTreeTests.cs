@@ -99,6 +99,33 @@ namespace LanvaRen.Tests
         }
 
         /// <summary>
+        /// The saved selection follows the check boxes: an uncheck drops that path and what lies
+        /// under it, not a sibling whose name only starts the same, and never adds a path.
+        /// </summary>
+        [Fact]
+        public void UncheckingDropsOnlyThatPathFromTheSavedSelection()
+        {
+            BuildTree();
+            var files = new[] { "x.txt", "x.txt.bak", "y.txt" }.Select(name =>
+            {
+                File.WriteAllText(b.FullPath + name, name);
+                var node = new DirectoryNodeViewModel(name, b.FullPath + name, DirectoryNodeType.File, b);
+                b.AddChildNode(node);
+                return node;
+            }).ToArray();
+            DirectoryNodeViewModel.SelectedList = new List<string>();
+
+            files[0].IsChecked = true;
+            files[1].IsChecked = true;
+            files[0].IsChecked = false;
+            Assert.Equal(new[] { files[1].FullPath }, DirectoryNodeViewModel.SelectedList);
+
+            DirectoryNodeViewModel.SelectedList = new List<string>();
+            files[1].IsChecked = false;
+            Assert.Empty(DirectoryNodeViewModel.SelectedList);
+        }
+
+        /// <summary>
         /// A new folder's name may not hold a file-name character the system rejects, and the
         /// parent path plus the name must stay within 247 characters: a longer name is cut to the
         /// room left; the root, having no path, leaves no room.
@@ -146,14 +173,15 @@ namespace LanvaRen.Tests
         {
             string common = TestData.AppData + "IBCOMMON\\";
             File.WriteAllText(common + "UncPath.txt", @"\\srv\data\;\\srv\other\;\\srv2\docs\", Encoding.Unicode);
+            // The last entry was saved without a user name: it is kept, and so is the rest.
             File.WriteAllText(common + "UNCIMDet.txt", string.Join(Environment.NewLine,
-                Item(@"\\srv\data"), Item(@"\\srv\other"), Item(@"\\srv2\docs")), Encoding.Unicode);
+                Item(@"\\srv\data"), Item(@"\\srv\other"), Item(@"\\srv2\docs").Replace(" username=\"user\"", "")), Encoding.Unicode);
 
             DirectoryHelper.RemoveNetworkPath(@"\\srv\data\");
 
             Assert.Equal(@"\\srv\other\;\\srv2\docs\", File.ReadAllText(common + "UncPath.txt"));
             string[] kept = File.ReadAllLines(common + "UNCIMDet.txt").Where(l => l.Length > 0).ToArray();
-            Assert.Equal(new[] { Item(@"\\srv\other", "0"), Item(@"\\srv2\docs", "0") }, kept);
+            Assert.Equal(new[] { Item(@"\\srv\other", "0"), Item(@"\\srv2\docs", "0").Replace("username=\"user\"", "username=\"\"") }, kept);
         }
 
         private static string Item(string unc, string currentUse = "1")

@@ -2599,9 +2599,11 @@ namespace LanvaRen.ViewModels.FolderSelection
                             {
                                 List<string> paths = SelectedList.Where((a) => a.StartsWith("\\") || a.StartsWith("Network")).ToList();
 
+                                // CheckNodes runs off the UI thread: it waits on the dispatcher while
+                                // holding its lock, which a background restore may hold too.
                                 if (paths.Count > 0)
                                 {
-                                    CheckNodes(paths, CheckCancellationToken.Token);
+                                    await Task.Run(() => CheckNodes(paths, CheckCancellationToken.Token));
                                 }
                             }
                         }
@@ -2618,8 +2620,13 @@ namespace LanvaRen.ViewModels.FolderSelection
                 }
                 Application.Current.Dispatcher.Invoke(() => NotifyTreeLoadingStatus(false));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The node is collapsed so that opening it again retries.
+                ObjUtil.Write_UITrace("Error in DirectoryNodeViewModel.SelectedDrive" + ex.Message.ToString());
+                IsExpanded = false;
+                IsExpandedOnce = false;
+                Application.Current.Dispatcher.Invoke(() => NotifyTreeLoadingStatus(false));
             }
         }
         #endregion Private functions
@@ -2678,7 +2685,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                             
                         }
                         else
-                        paths.RemoveAll(a => a.IndexOf(fullPath) >= 0);
+                        paths.RemoveAll(a => a == fullPath || a.StartsWith(fullPath.EndsWith("\\") ? fullPath : fullPath + "\\"));
                     }
                     else
                     {
@@ -2688,9 +2695,9 @@ namespace LanvaRen.ViewModels.FolderSelection
                         }
                     }
                 }
-                else
+                else if (v)
                 {
-                    // On an empty list, even an uncheck adds the path.
+                    // On an empty list, only a check adds the path.
                     paths.Add(fullPath);
                 }
 
@@ -2830,7 +2837,10 @@ namespace LanvaRen.ViewModels.FolderSelection
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ObjUtil.Write_UITrace("Error in DirectoryNodeViewModel.CheckNodes_AfterExpand" + ex.Message.ToString());
+            }
             }
 
         /// <summary>
@@ -3107,9 +3117,14 @@ namespace LanvaRen.ViewModels.FolderSelection
                         result = tmp.Children.Where((s) => s.Name.TrimEnd(new char[] { '\\' }) == paths[i].TrimEnd(new char[] { '\\' })).FirstOrDefault();
                     }
 
+                    // A segment that is not found ends the walk with no node.
                     if (result != null)
                     {
                         tmp = result;
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
@@ -3524,11 +3539,11 @@ namespace LanvaRen.ViewModels.FolderSelection
                         AssignChilds(new ObservableCollection<DirectoryNodeViewModel>(NetworkList.OrderBy((x) => x.Name)));
 
                         // Saved UNC selections are reapplied only when the network root is
-                        // checked.
+                        // checked, off the UI thread as CheckNodes needs.
                         List<string> paths = SelectedList.Where((a) => (a.StartsWith("\\"))).ToList();
                         if (IsChecked)
                         {
-                            CheckNodes(paths, CheckCancellationToken.Token);
+                            await Task.Run(() => CheckNodes(paths, CheckCancellationToken.Token));
                         }
                         ShowHideNetworkAccessLink(true);
                     }

@@ -74,7 +74,6 @@ namespace LanvaRen.ViewModels.Utility
                 var UNCIMDetFileOldPath = _Util.APPDATA_PATH + ibcommon + @"\" + "UNCIMDet.txt";
 
                 _Util.Read_File(_Util.APPDATA_PATH + ibcommon + @"\", "UNCIMDet.txt", ref allUtrPath);
-                Util.DeleteFileEx(UNCIMDetFileOldPath);
 
                 string[] arr = allUtrPath.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -82,8 +81,8 @@ namespace LanvaRen.ViewModels.Utility
                 string[] pathLevel = fullPath.Trim('\\').Split('\\');
                 // Builds the share root "\\server\share" from the first two segments, e.g.
                 // "\\srv\data\sub" gives "\\srv\data"; a path with one segment throws here and
-                // lands in the catch after both files were already deleted and UncPath.txt
-                // rewritten.
+                // lands in the catch after UncPath.txt was rewritten; UNCIMDet.txt is deleted only
+                // just before it is written again, so its entries stay.
                 string unc1stLocation = string.Concat(@"\\", pathLevel[0], @"\", pathLevel[1]);
 
                 string pathERemoved = string.Empty;
@@ -96,21 +95,21 @@ namespace LanvaRen.ViewModels.Utility
                     {
                         XmlReader reader = XmlReader.Create(new StringReader(v));
                         reader.Read();
-                        string uncunc = reader.GetAttribute("unc").Trim();
+                        string uncunc = reader.GetAttribute("unc")?.Trim();
                         // Entries on the removed share root are skipped; the comparison is
                         // case-sensitive, unlike the UncPath.txt match above.
                         if (uncunc != unc1stLocation)
                         {
                             // Rebuilds every kept entry with escaped attribute values and resets
-                            // currentuse to 0; a missing attribute makes GetAttribute return null
-                            // and Trim throw.
-                            string strLine = "<item drive=\"" + EscapeAttribute(reader.GetAttribute("drive").Trim()) + "\" unc=\"" + EscapeAttribute(reader.GetAttribute("unc").Trim()) + "\" username=\"" + EscapeAttribute(reader.GetAttribute("username").Trim()) + "\" password=\"" + EscapeAttribute(reader.GetAttribute("password").Trim()) + "\" currentuse=\"0\"/>";
+                            // currentuse to 0; a missing attribute is written back empty.
+                            string strLine = "<item drive=\"" + EscapeAttribute(reader.GetAttribute("drive")?.Trim()) + "\" unc=\"" + EscapeAttribute(reader.GetAttribute("unc")?.Trim()) + "\" username=\"" + EscapeAttribute(reader.GetAttribute("username")?.Trim()) + "\" password=\"" + EscapeAttribute(reader.GetAttribute("password")?.Trim()) + "\" currentuse=\"0\"/>";
                             pathERemoved += Environment.NewLine + strLine;
                         }
                     }
                 }
                 // The rewritten file starts with a newline because each kept line is prefixed with
                 // Environment.NewLine.
+                Util.DeleteFileEx(UNCIMDetFileOldPath);
                 _Util.WriteFile_Append(_Util.APPDATA_PATH + ibcommon + @"\", "UNCIMDet.txt", pathERemoved, Encoding.Unicode, false);
             }
             catch (Exception ex)
@@ -154,11 +153,12 @@ namespace LanvaRen.ViewModels.Utility
 
                 Task task = Task.Run(() =>
                 {
-                    // Longer paths get the \\?\ prefix to pass the classic path length limit; the
-                    // prefix does not apply to relative paths.
+                    // Longer paths get the \\?\ prefix to pass the classic path length limit, a
+                    // network path \\?\UNC\ in place of its leading \\; the prefix does not apply
+                    // to relative paths.
                     if (localFilePath.Length > 240)
                     {
-                        findHandle = UtilDeclare.FindFirstFile(@"\\?\" + localFilePath, ref findData);
+                        findHandle = UtilDeclare.FindFirstFile(localFilePath.StartsWith(@"\\") ? @"\\?\UNC\" + localFilePath.Substring(2) : @"\\?\" + localFilePath, ref findData);
                     }
                     else
                     {
@@ -167,8 +167,8 @@ namespace LanvaRen.ViewModels.Utility
                 }, cancellationTokenSource.Token);
 
                 // Pumps Windows Forms messages while FindFirstFile runs so the UI stays
-                // responsive; on timeout the task keeps running and findHandle may still be
-                // invalid, so false is returned.
+                // responsive; on timeout the task keeps running, so false is returned and the
+                // handle it opens later is closed when it ends.
                 while (!task.IsCompleted && sw.ElapsedMilliseconds < timeoutSec)
                 {
                     System.Windows.Forms.Application.DoEvents();
@@ -180,6 +180,11 @@ namespace LanvaRen.ViewModels.Utility
                 }
 
                 sw.Stop();
+                if (!task.IsCompleted)
+                {
+                    task.ContinueWith(t => { if (findHandle != INVALID_HANDLE_VALUE) FindClose(findHandle); });
+                    return false;
+                }
 
                 if (findHandle != INVALID_HANDLE_VALUE)
                 {

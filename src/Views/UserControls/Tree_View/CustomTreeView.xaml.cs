@@ -382,10 +382,13 @@ namespace LanvaRen.Views.UserControls.Tree_View
 
             // Indexes come from start.Parent and end.Parent but are applied to
             // tempTreeNodes[0].Children, so level-1 nodes must have tempTreeNodes[0] as their
-            // Parent.
-            while (i < totalCount && !tempTreeNodes[0].Children[i].IsExcluded) //last loop between start and end node from same level (sub root node level 1)
+            // Parent. Excluded level-1 nodes keep their state.
+            while (i < totalCount) //last loop between start and end node from same level (sub root node level 1)
             {
-                tempTreeNodes[0].Children[i].IsChecked = value;
+                if (!tempTreeNodes[0].Children[i].IsExcluded)
+                {
+                    tempTreeNodes[0].Children[i].IsChecked = value;
+                }
                 i++;
             }
         }
@@ -496,6 +499,7 @@ namespace LanvaRen.Views.UserControls.Tree_View
         {
             try
             {
+                bool isEndDeeper = end.Level > start.Level;
                 // Both nodes are lifted until they are siblings under one parent. The result then
                 // compares the positions of those two branches.
                 if (end.Level == start.Level)
@@ -535,8 +539,9 @@ namespace LanvaRen.Views.UserControls.Tree_View
                     }
                 }
                 // This returns true when end's branch comes after start's branch, meaning start
-                // was clicked before end.
-                return end.Parent.Children.IndexOf(end) > end.Parent.Children.IndexOf(start);
+                // was clicked before end. When one node is the other's ancestor both end on that
+                // ancestor, which comes first, so it is forward when end is the deeper node.
+                return end.Parent.Children.IndexOf(end) > end.Parent.Children.IndexOf(start) || (end == start && isEndDeeper);
             }
             catch
             {
