@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Text;
 using System.Threading;
 using BriveDorModels.ActivityLog;
 using LanvaRen.ViewModels.ActivityLog;
+using LanvaRen.ViewModels.Utility;
 
 namespace LanvaRen.Tests
 {
@@ -88,6 +90,16 @@ namespace LanvaRen.Tests
             Assert.Equal(!hasSummary, vm.IsDetailsSelected);
             Assert.Equal(cutoff, vm.DisplayEditCutoffTime);
             Assert.False(vm.ShouldDisplayEntireLogs);
+        }
+
+        [Fact]
+        public void ARowValueThatCannotBeReadAsItsTypeGivesTheDefault()
+        {
+            var table = new DataTable();
+            table.Columns.Add("DateTime", typeof(string));
+            DataRow row = table.Rows.Add("not a date");
+
+            Assert.Equal(default(DateTime), row.ValueOrDefault<DateTime>("DateTime"));
         }
 
         [Fact]

@@ -9,7 +9,7 @@ namespace LanvaRen.ViewModels.Utility {
     public static class ViewModelExtensions {
         /// <summary>
         /// Returns default(T) for null or DBNull, converts via TypeDescriptor when the stored type
-        /// differs, and falls back to a direct cast on FormatException.
+        /// differs, and returns default(T) when that conversion fails, e.g. on FormatException.
         /// </summary>
         public static T ValueOrDefault<T>(this DataRow row, string columnName) {
             try {
@@ -22,7 +22,8 @@ namespace LanvaRen.ViewModels.Utility {
                     return default(T);
                 }
             } catch (FormatException) {
-                return (T)row[columnName];
+                // The value was already found not to be a T, so a direct cast cannot succeed.
+                return default(T);
             }
             catch (Exception ex) {
                 return default(T);

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
@@ -35,8 +36,9 @@ namespace LanvaRen.Views.Behaviors
                 if ((bool)e.NewValue)
                 {
                     // Setting false does not unsubscribe, and each true setting adds another
-                    // handler; the tooltip is only re-evaluated when the size changes.
+                    // handler; the tooltip is re-evaluated when the size or the text changes.
                     tb.SizeChanged += (s, ev) => UpdateTooltip(tb);
+                    DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).AddValueChanged(tb, (s, ev) => UpdateTooltip(tb));
                 }
             }
             else if (d is Label label && label.Content is TextBlock contentTb)
@@ -46,7 +48,14 @@ namespace LanvaRen.Views.Behaviors
                     // Uses the Label's content at the moment the property is set; content replaced
                     // later is not watched.
                     contentTb.SizeChanged += (s, ev) => UpdateTooltip(contentTb);
+                    DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).AddValueChanged(contentTb, (s, ev) => UpdateTooltip(contentTb));
                 }
+            }
+            else if (d is Label pendingLabel && (bool)e.NewValue && !pendingLabel.IsLoaded)
+            {
+                // XAML sets this attribute before the Label's content, so the content is looked at
+                // again once the Label has loaded.
+                pendingLabel.Loaded += (s, ev) => OnShowTooltipOnTrimmedChanged(pendingLabel, e);
             }
         }
 

@@ -82,14 +82,15 @@ namespace LanvaRen.Views.UserControls.Message_Popup
             {
                 if (this.DataContext is MessageBoxViewModelBase)
                 {
-                    // Key.System is what WPF reports while Alt is held. Alt+S or Return closes
-                    // with "true"; Alt+C or Escape closes with "false".
-                    if (Keyboard.IsKeyDown(Key.System) && Keyboard.IsKeyDown(Key.S) || e.Key == Key.Return)
+                    // Key.System is what WPF reports while Alt is held, with the letter in
+                    // SystemKey. Alt+S or Return closes with "true"; Alt+C or Escape closes with
+                    // "false".
+                    if (e.Key == Key.System && e.SystemKey == Key.S || e.Key == Key.Return)
                     {
                         (this.DataContext as MessageBoxViewModelBase).ClosePopUp.Execute("true");
                         Keyboard.ClearFocus();
                     }
-                    else if (Keyboard.IsKeyDown(Key.System) && Keyboard.IsKeyDown(Key.C) || e.Key == Key.Escape)
+                    else if (e.Key == Key.System && e.SystemKey == Key.C || e.Key == Key.Escape)
                     {
                         (this.DataContext as MessageBoxViewModelBase).ClosePopUp.Execute("false");
                         Keyboard.ClearFocus();

@@ -99,7 +99,7 @@ namespace LanvaRen.Views.Windows.Cloud_Drive
             }
             catch (Exception ex)
             {
-
+                vm.ObjUtil.Write_UITrace("Error in SyncVerifyWindow.Window_PreviewKeyDown" + ex.Message.ToString());
             }
         }
     }
