@@ -321,9 +321,8 @@ namespace LanvaRen.ViewModels.FolderSelection
         /// </summary>
         private async Task GetDriveVolumeLabel(string name)
         {
-            string path = name;
             // DriveInfo and WNetGetConnection take "C:" rather than "C:\".
-            path = path.TrimEnd('\\');
+            string path = name.TrimEnd('\\');
             try
             {
 
@@ -355,7 +354,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                     {
                         // A zero return means success. The label is then the remote share name
                         // followed by the drive letter.
-                        if (WNetGetConnection(path, out string volLabel) == 0 && !string.IsNullOrEmpty(volLabel))
+                        if (WNetGetConnection(path, out string volLabel) == (int)NetError.ERROR_SUCCESS && !string.IsNullOrEmpty(volLabel))
                         { 
                             VolumeLabel=volLabel + $" ({path})";
                         }
@@ -1527,8 +1526,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                     selectedSyncFolder = FullPath;
                 }
                 SyncWebAccess webAccess = new SyncWebAccess();
-                string file = string.Empty;
-                file = PathEngine.GetSyncConfigFullFilePath(userName);
+                string file = PathEngine.GetSyncConfigFullFilePath(userName);
                 if (String.IsNullOrEmpty(file))
                 {
                     ObjUtil.ReadUserProfile(GarviNix.Utility.Util.GetAppDataPath() + IBCOMMON + "\\",
@@ -1554,7 +1552,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                 ProcessStartInfo info = new ProcessStartInfo();
                 info.FileName = CloudDriveSyncLocation + FullPath;
                 info.UseShellExecute = true;
-                Process p = Process.Start(info);
+                Process.Start(info);
             }
             catch (Exception ex)
             {
@@ -1654,7 +1652,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                     {
                         // A snapshot of the old children is taken before clearing, so existing
                         // nodes can be reused.
-                        ObservableCollection<DirectoryNodeViewModel> _children = new ObservableCollection<DirectoryNodeViewModel>(Children);
+                        ObservableCollection<DirectoryNodeViewModel> oldChildren = new ObservableCollection<DirectoryNodeViewModel>(Children);
                         Children.Clear();
                         PopulateExclustionList();
                         await Task.Delay(200);
@@ -1662,7 +1660,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                         List<DirectoryNodeViewModel> mappedNetDrives = new List<DirectoryNodeViewModel>(allDrives.Where(a => a.NodeType == DirectoryNodeType.NetworkDrive).ToList());
 
                         ObservableCollection<DirectoryNodeViewModel> nodes = new ObservableCollection<DirectoryNodeViewModel>();
-                        foreach (var child in _children)
+                        foreach (var child in oldChildren)
                         {
                             // Mapped letter drives (not UNC entries or the network root) are
                             // handled as one group. The first one seen inserts every current
@@ -1671,17 +1669,17 @@ namespace LanvaRen.ViewModels.FolderSelection
                             {
                                 foreach (var ch in mappedNetDrives)
                                 {
-                                    var temp1 = _children.Where(a => a.FullPath == ch.FullPath).FirstOrDefault();
-                                    if(temp1!=null)
+                                    var existingNode = oldChildren.Where(a => a.FullPath == ch.FullPath).FirstOrDefault();
+                                    if(existingNode!=null)
                                     {
                                         // Reused mapped drives are collapsed and marked for
                                         // reload, because their content may have changed.
-                                        temp1.IsExpanded = false;
-                                        temp1.IsExpandedOnce = false;
+                                        existingNode.IsExpanded = false;
+                                        existingNode.IsExpandedOnce = false;
                                     }
-                                    if (temp1 != null && !nodes.Any(b => b.FullPath == temp1.FullPath))
+                                    if (existingNode != null && !nodes.Any(b => b.FullPath == existingNode.FullPath))
                                     {
-                                        nodes.Add(temp1);
+                                        nodes.Add(existingNode);
                                     }
                                     else
                                     {
@@ -1704,12 +1702,12 @@ namespace LanvaRen.ViewModels.FolderSelection
                         var removableDrives = new List<DirectoryNodeViewModel>(allDrives.Where(a => a.NodeType == DirectoryNodeType.RemovableDrive).ToList());
                         foreach (var drive in removableDrives)
                         {
-                            if (_children.Where(a => a.FullPath == drive.FullPath).FirstOrDefault() == null)
+                            if (oldChildren.Where(a => a.FullPath == drive.FullPath).FirstOrDefault() == null)
                             {
                                 nodes.Add(drive);
                             }
                         }
-                        foreach (var child in _children.Where(a => a.NodeType == DirectoryNodeType.RemovableDrive))
+                        foreach (var child in oldChildren.Where(a => a.NodeType == DirectoryNodeType.RemovableDrive))
                         {
                             if (removableDrives.Where(a => a.FullPath == child.FullPath).FirstOrDefault() == null)
                             {
@@ -1725,7 +1723,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                         }
                         // Mapped drives that are no longer present are removed. UNC entries and
                         // the network root are left alone.
-                        foreach (var child in _children.Where(a => a.NodeType == DirectoryNodeType.NetworkDrive && !a.FullPath.StartsWith("\\\\") && !string.IsNullOrEmpty(a.FullPath)))
+                        foreach (var child in oldChildren.Where(a => a.NodeType == DirectoryNodeType.NetworkDrive && !a.FullPath.StartsWith("\\\\") && !string.IsNullOrEmpty(a.FullPath)))
                         {
                             if (mappedNetDrives.Where(a => a.FullPath == child.FullPath).FirstOrDefault() == null)
                             {
@@ -1799,7 +1797,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             {
                 lock (_refreshlockObject)
                 {
-                    ObservableCollection<DirectoryNodeViewModel> allNodes = GetChilds(out long _excludedChildrenCount);
+                    ObservableCollection<DirectoryNodeViewModel> allNodes = GetChilds(out long excludedChildrenCount);
                     if (allNodes != null)
                     {
                         // The expander is turned on when content appears and off when the folder
@@ -1825,7 +1823,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                         RemoveChildNodes(rNodes);
                         AddChildNodes(fNodes);
 
-                        _excludedChildCount = _excludedChildrenCount;
+                        _excludedChildCount = excludedChildrenCount;
                         // The counter is recomputed from the new set of children, so this node's
                         // check state stays correct after children are added or removed.
                         UpdateCheckedStateBasedOnChildsCheckedCount();
@@ -2505,10 +2503,9 @@ namespace LanvaRen.ViewModels.FolderSelection
                             IBWINIDRIVEINI, ELMERAIDRIVE, "UserName", ref authUsername);
 
                         //User is already validated this UNC server, is there any way to find it out?
-                        var del = CheckMapDrive.IsOpenNetworkMapDrive("", ObjUtil, @"\\" + hostName);
                         // An open connection to the host counts as validated and is saved with
                         // system credentials. Otherwise the saved server list is checked.
-                        isAlreadyValidatedServer = await del;
+                        isAlreadyValidatedServer = await CheckMapDrive.IsOpenNetworkMapDrive("", ObjUtil, @"\\" + hostName);
                         if (isAlreadyValidatedServer)
                         {
                             new NetworkWindowViewModel().SaveMapDetails(@"\\" + hostName, "System", "System", "Network");
@@ -2553,7 +2550,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                                 
                                 FullPath = Name;
 
-                                ObservableCollection<DirectoryNodeViewModel> remoteChilds = GetChilds(out long _excludedChildrenCount);
+                                ObservableCollection<DirectoryNodeViewModel> remoteChilds = GetChilds(out _);
 
                                 if (remoteChilds != null)
                                 {
@@ -2572,9 +2569,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                             {
                                 foreach (string share in shareDirectories)
                                 {
-                                    bool isExcluded = false;
-
-                                    isExcluded = ExcludedItems.Instance.IsExcluded(share);
+                                    bool isExcluded = ExcludedItems.Instance.IsExcluded(share);
 
                                     // Each share becomes a folder node with path "\\host\share\".
                                     DirectoryNodeViewModel tmpNode = new DirectoryNodeViewModel(share, FullPath + "\\" + share + "\\",
@@ -2666,7 +2661,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             }
         }
 
-        private void AddorRemoveCheckedItems(bool v,string fullPath)
+        private void AddorRemoveCheckedItems(bool isChecked,string fullPath)
         {
             var paths = new List<string>();
 
@@ -2676,7 +2671,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                 {
                     // Shortest paths come first, so parents come before their children.
                     paths.AddRange(SelectedList.OrderBy((a) => a.Length).ToList());
-                    if (!v)
+                    if (!isChecked)
                     {
                         // Unchecking the root (empty path) clears the whole selection.
                         if(string.IsNullOrEmpty(fullPath))
@@ -2695,7 +2690,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                         }
                     }
                 }
-                else if (v)
+                else if (isChecked)
                 {
                     // On an empty list, only a check adds the path.
                     paths.Add(fullPath);
@@ -3020,7 +3015,6 @@ namespace LanvaRen.ViewModels.FolderSelection
         /// <returns></returns>
         private DirectoryNodeViewModel GetSpecialFolderFromPath(string path)
         {
-            DirectoryNodeViewModel tmpNode = null;
             try
             {
                 DirectoryNodeViewModel root = GetRootNode();
@@ -3036,7 +3030,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             {
                 ObjUtil.Write_UITrace("Error in DirectoryNodeViewModel.GetSpecialFolderFromPath" + ex.Message.ToString());
             }
-            return tmpNode;
+            return null;
         }
 
         /// <summary>
@@ -3136,22 +3130,22 @@ namespace LanvaRen.ViewModels.FolderSelection
         }
         private string GetTreeViewNodeValidName(string nodeName, int level)
         {
-            string continueBackUpPath = "";
+            string validName = "";
             if (string.IsNullOrEmpty(nodeName))
             {
-                continueBackUpPath = "";
+                validName = "";
             }
             // For a level-1 label such as "Data (D:)", this returns the two characters after "(",
             // which gives "D:". Other names are returned unchanged.
             if (nodeName.Contains("(") && nodeName.EndsWith(")") && nodeName.Length > 2 && level == 1)
             {
-                continueBackUpPath = nodeName.Substring(nodeName.IndexOf('(') + 1, 2);
+                validName = nodeName.Substring(nodeName.IndexOf('(') + 1, 2);
             }
             else
             {
-                continueBackUpPath = nodeName;
+                validName = nodeName;
             }
-            return continueBackUpPath;
+            return validName;
         }
         /// <summary>
         /// Traverse through all nodes and update the checked state.
@@ -3507,15 +3501,15 @@ namespace LanvaRen.ViewModels.FolderSelection
                 NetworkListModel model = new NetworkListModel(ObjUtil);
                 List<DirectoryNodeViewModel> NetworkList = new List<DirectoryNodeViewModel>();
                 
-                List<string> NetworkList1 =new List<string>();
+                List<string> computerNames =new List<string>();
                 NotifyTreeLoadingStatus(true);
                 await Task.Run(async () =>
                 {
-                    NetworkList1 = await model.allNetworkdrivers;
+                    computerNames = await model.allNetworkdrivers;
 
                     // An empty result shows a message. The node then collapses so the user can try
                     // again.
-                    if (NetworkList1.Count == 0)
+                    if (computerNames.Count == 0)
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
@@ -3524,7 +3518,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                         });
                     }
  
-                    foreach (string path in NetworkList1)
+                    foreach (string path in computerNames)
                     {
                         // Computer nodes get the path "parentPath\name\". Under the network root,
                         // whose path is empty, that is "\name\".
@@ -3669,9 +3663,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                 _specialFolders = GarviNix.Utility.Util.GetDefaultBackupset();
                 foreach (string specialFolder in _specialFolders)
                 {
-                    bool isExcluded = false;
-
-                    isExcluded = ExcludedItems.Instance.IsExcluded(specialFolder);
+                    bool isExcluded = ExcludedItems.Instance.IsExcluded(specialFolder);
 
                     DirectoryNodeViewModel tmpNode = new DirectoryNodeViewModel(specialFolder.TrimEnd(new char[] { '\\' }).Split(new char[] { '\\' }).Last(), specialFolder,
                        DirectoryNodeType.Folder, this, false) { IsExcluded = isExcluded, IsSpecialFolder = true, IsContextMenuDisabled = isExcluded };
@@ -3697,9 +3689,9 @@ namespace LanvaRen.ViewModels.FolderSelection
                 {
                     NotifyTreeLoadingStatus(true);
 
-                    ObservableCollection<DirectoryNodeViewModel> _children = GetChilds(out long _excludedChildrenCount);
-                    _excludedChildCount = _excludedChildrenCount;
-                    AssignChilds(_children);
+                    ObservableCollection<DirectoryNodeViewModel> children = GetChilds(out long excludedChildrenCount);
+                    _excludedChildCount = excludedChildrenCount;
+                    AssignChilds(children);
                 }
                 catch (Exception ex)
                 {
@@ -3733,8 +3725,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                         System.Windows.Forms.Application.DoEvents();
                         System.Threading.Thread.Sleep(20);
                     }
-                    ObservableCollection<DirectoryNodeViewModel> _children = await getChildTask;
-                    AssignChilds(_children);
+                    AssignChilds(await getChildTask);
                 }
                 catch (OperationCanceledException )
                 {
@@ -3835,21 +3826,21 @@ namespace LanvaRen.ViewModels.FolderSelection
 
         private ObservableCollection<DirectoryNodeViewModel> PopulateChild()
         {
-            ObservableCollection<DirectoryNodeViewModel> _children = null;
+            ObservableCollection<DirectoryNodeViewModel> children = null;
             try
             {
                 // Nodes without a path (roots, network root) list nothing.
                 if (string.IsNullOrEmpty(FullPath))
                 {
-                    return _children;
+                    return children;
                 }
                 lock (_lockObject)
                 {
                     if (DirectoryHelper.GetDirectoryContent(FullPath,
                          CancellationTokenSource, out Dictionary<string, string> folders, out Dictionary<string, string> files))
                     {
-                        _children = PopulateDirectoryNodeItems(folders, files, out long _excludedChildrenCount);
-                        _excludedChildCount = _excludedChildrenCount;
+                        children = PopulateDirectoryNodeItems(folders, files, out long excludedChildrenCount);
+                        _excludedChildCount = excludedChildrenCount;
                     }
                 }
             }
@@ -3862,26 +3853,26 @@ namespace LanvaRen.ViewModels.FolderSelection
             {
                 ObjUtil.Write_UITrace("Error in DirectoryNodeViewModel.PopulateChild" + ex.Message.ToString());
             }
-            return _children;
+            return children;
         }
 
         private ObservableCollection<DirectoryNodeViewModel> GetChilds(out long excludedChildrenCount)
         {
-            ObservableCollection<DirectoryNodeViewModel> _children = null;
+            ObservableCollection<DirectoryNodeViewModel> children = null;
             excludedChildrenCount = 0;
             try
             {
                 if (DirectoryHelper.GetDirectoryContent(FullPath,
                     CancellationTokenSource, out Dictionary<string, string> folders, out Dictionary<string, string> files))
                 {
-                    _children = PopulateDirectoryNodeItems(folders, files, out excludedChildrenCount);
+                    children = PopulateDirectoryNodeItems(folders, files, out excludedChildrenCount);
                 }
             }
             catch (Exception ex)
             {
                 ObjUtil.Write_UITrace("Error in DirectoryNodeViewModel.GetChilds" + ex.Message.ToString());
             }
-            return _children;
+            return children;
         }
 
         protected long GetValidChildCount()
@@ -3903,7 +3894,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             (Dictionary<string, string> folders, Dictionary<string, string> files, out long excludedCount)
         {
             excludedCount = 0;
-            ObservableCollection<DirectoryNodeViewModel> _children
+            ObservableCollection<DirectoryNodeViewModel> children
                 = new ObservableCollection<DirectoryNodeViewModel>();
             try
             {
@@ -3922,8 +3913,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                     {
                         // Folder exclusions are matched with a trailing backslash. File exclusions
                         // use the plain path.
-                        string dstrValue = folder.Value + "\\";
-                        isExcluded = excludedHandler.IsExcluded(dstrValue);
+                        isExcluded = excludedHandler.IsExcluded(folder.Value + "\\");
                         if (isExcluded)
                         {
                             excludedCount++;
@@ -3932,7 +3922,7 @@ namespace LanvaRen.ViewModels.FolderSelection
 
                     DirectoryNodeViewModel tmpNode = new DirectoryNodeViewModel(folder.Key, folder.Value,
                        DirectoryNodeType.Folder, this, false) { IsExcluded = isExcluded, IsContextMenuDisabled = isExcluded };
-                    _children.Add(tmpNode);
+                    children.Add(tmpNode);
                 }
 
                 //populate files
@@ -3964,12 +3954,12 @@ namespace LanvaRen.ViewModels.FolderSelection
                             
                             if (file.Key.EndsWith(".img"))
                             {
-                                _children.Add(tmpNode);
+                                children.Add(tmpNode);
                             }
                         }
                         else
                         {
-                            _children.Add(tmpNode);
+                            children.Add(tmpNode);
                         }
                     }
                 }
@@ -3982,7 +3972,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             {
                 ObjUtil.Write_UITrace("Error in DirectoryNodeViewModel.PopulateDirectoryNodeItems" + ex.Message.ToString());
             }
-            return _children;
+            return children;
         }
 
         private void PopulateExclustionList()
@@ -4131,8 +4121,8 @@ namespace LanvaRen.ViewModels.FolderSelection
                 List<string> storedrives = drivesInfo.Keys.ToList();
                 // The drive table is rebuilt only when a drive letter appears that it does not
                 // hold. Removed drives stay in it until then.
-                List<string> intersectList = currentdrives.Except(drivesInfo.Keys).ToList();
-                if (intersectList.Count > 0)
+                List<string> newDrives = currentdrives.Except(drivesInfo.Keys).ToList();
+                if (newDrives.Count > 0)
                 {
                     CreateDrivesInfo();
                 }
