@@ -507,12 +507,12 @@ namespace LanvaRen.ViewModels.ActivityLog
                 if (MessageBoxServices.BriveDorMessageBoxForm.ShowYesNoDialog(LocalizationUtility.GetLocalizationString("MSG_DELETE_ALLITEMS"), PopupType.YesNoMessageBox, WindowType.Shell))
                 {
                     // Delete Items From Xml
-                    foreach (ActivityLogWindowDetails a in this.LogItems)
+                    foreach (ActivityLogWindowDetails logItem in this.LogItems)
                     {
-                        if (a != null)
+                        if (logItem != null)
                         {
                             string strFolderPath = AppPath + IBCOMMON + @"\" + Util.CurrentUser(AppPath) + @"\Session\LOGXML\";
-                            this.DeleteFromXMLFile(strFolderPath, a);
+                            this.DeleteFromXMLFile(strFolderPath, logItem);
                         }
                     }
                     this.LogItems.Clear();
@@ -536,14 +536,14 @@ namespace LanvaRen.ViewModels.ActivityLog
                     // The selected entries are copied first because entries are removed from
                     // LogItems while the loop runs.
                     List<ActivityLogWindowDetails> selectedItems = new List<ActivityLogWindowDetails>(LogItems.Where(x => x.IsSelected == true));
-                    foreach (ActivityLogWindowDetails a in new List<ActivityLogWindowDetails>(selectedItems))
+                    foreach (ActivityLogWindowDetails logItem in new List<ActivityLogWindowDetails>(selectedItems))
                     {
-                        if (a != null)
+                        if (logItem != null)
                         {
                             string strFolderPath = AppPath + IBCOMMON + @"\" + Util.CurrentUser(AppPath) + @"\Session\LOGXML\";
-                            this.DeleteFromXMLFile(strFolderPath, a);
+                            this.DeleteFromXMLFile(strFolderPath, logItem);
                         }
-                        this.LogItems.Remove(a);
+                        this.LogItems.Remove(logItem);
                     }
                 }
                 // This runs even when the user declines. The first remaining entry is re-selected,
@@ -598,14 +598,14 @@ namespace LanvaRen.ViewModels.ActivityLog
             {
                 UserControl uc = (o as UserControl);
                 Window activityWindow = Window.GetWindow(uc);
-                string processName = "";
+                string mainUiLoading = "";
                 string executableFile = GarviNix.AppResource.ResourceDictionary.Resources.GetResource("GUI_EXE_NAME");
                 string appname = Util.IsCoBrandProduct ? Util.ProductName : GarviNix.AppResource.ResourceDictionary.Resources.GetResource("StrPortable");
                 // MAINUI_LOADING is read from the user profile. When its value is "1", the command
                 // returns without doing anything.
-                ObjUtil.ReadUserProfile(AppPath + IBCOMMON + @"\", IBWINIDRIVEINI, ELMERAIDRIVE, "MAINUI_LOADING", ref processName);
+                ObjUtil.ReadUserProfile(AppPath + IBCOMMON + @"\", IBWINIDRIVEINI, ELMERAIDRIVE, "MAINUI_LOADING", ref mainUiLoading);
 
-                if (processName == "1")
+                if (mainUiLoading == "1")
                 {
                     return;
                 }
@@ -735,7 +735,7 @@ namespace LanvaRen.ViewModels.ActivityLog
                             FilePath = ViewModelExtensions.ValueOrDefault<string>(row, ACTIVITY_LOG_FILE_PATH),
                             Operation = ViewModelExtensions.ValueOrDefault<string>(row, "Operation"),
                             BackupSetName = ViewModelExtensions.ValueOrDefault<string>(row, "BackupSetName"),
-                            DateTime = ViewModelExtensions.ValueOrDefault<DateTime>(row, "DateTime"),
+                            DateTime = ViewModelExtensions.ValueOrDefault<DateTime>(row, ACTIVITY_LOG_DATETIME),
                             Duration = ViewModelExtensions.ValueOrDefault<string>(row, ACTIVITY_LOG_DURATION),
                             Status = ViewModelExtensions.ValueOrDefault<string>(row, ACTIVITY_LOG_STATUS),
                             IsStatusFailure = ViewModelExtensions.ValueOrDefault<string>(row, ACTIVITY_LOG_STATUS) == LocalizationUtility.GetLocalizationString("MSG_LOG_STATUS_FAILURE"),
@@ -814,9 +814,9 @@ namespace LanvaRen.ViewModels.ActivityLog
 
                 if (Directory.Exists(logFolder))
                 {
-                    string[] strFilePath = Directory.GetFiles(logFolder);
+                    string[] recordFiles = Directory.GetFiles(logFolder);
                     bool bIsDeleted = false;
-                    foreach (string strFile in strFilePath)
+                    foreach (string strFile in recordFiles)
                     {
                         if (File.Exists(strFile))
                         {

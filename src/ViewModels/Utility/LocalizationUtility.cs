@@ -44,7 +44,7 @@ namespace LanvaRen.ViewModels.Utility
             // Resource key was missing, therefore fall back to the MKeys value
             if (string.IsNullOrEmpty(result))
             {
-                result = typeof(MKeys).GetFields().Cast<System.Reflection.FieldInfo>().Where(fi => fi.Name == resourceKey).Select(fi => fi.GetValue(null).ToString()).FirstOrDefault();
+                result = typeof(MKeys).GetFields().Where(fi => fi.Name == resourceKey).Select(fi => fi.GetValue(null).ToString()).FirstOrDefault();
             }
 
             return result;
@@ -76,7 +76,7 @@ namespace LanvaRen.ViewModels.Utility
                 // Resource key was missing, therefore fall back to the MKeys value
                 if (string.IsNullOrEmpty(result))
                 {
-                    result = typeof(MKeys).GetFields().Cast<System.Reflection.FieldInfo>().Where(fi => fi.Name == resourceKey).Select(fi => fi.GetValue(null).ToString()).FirstOrDefault();
+                    result = typeof(MKeys).GetFields().Where(fi => fi.Name == resourceKey).Select(fi => fi.GetValue(null).ToString()).FirstOrDefault();
                 }
             }
             catch (Exception ex)

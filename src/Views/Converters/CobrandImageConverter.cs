@@ -51,8 +51,7 @@ namespace LanvaRen.Views.Converters
                         var name = "BrivedorIconDrawingImage";
                         if (resourceDictionary.Contains(name))
                         {
-                            var img = (DrawingImage)resourceDictionary[name];
-                            imageResult = img;
+                            imageResult = (DrawingImage)resourceDictionary[name];
                         }
                         else
                         {
@@ -76,8 +75,7 @@ namespace LanvaRen.Views.Converters
                         var name = "BriveDor_Logo_notificationDrawingImage";
                         if (resourceDictionary.Contains(name))
                         {
-                            var img = (DrawingImage)resourceDictionary[name];
-                            imageResult = img;
+                            imageResult = (DrawingImage)resourceDictionary[name];
                         }
                         else
                         {
@@ -92,8 +90,7 @@ namespace LanvaRen.Views.Converters
                     var name = "BrivedorIconDrawingImage";
                     if (resourceDictionary.Contains(name))
                     {
-                        var img = (DrawingImage)resourceDictionary[name];
-                        imageResult = img;
+                        imageResult = (DrawingImage)resourceDictionary[name];
                     }
                     else
                     {
@@ -110,8 +107,7 @@ namespace LanvaRen.Views.Converters
                 var name = "BrivedorIconDrawingImage";
                 if (resourceDictionary.Contains(name))
                 {
-                    var img = (DrawingImage)resourceDictionary[name];
-                    imageResult = img;
+                    imageResult = (DrawingImage)resourceDictionary[name];
                 }
                 else
                 {

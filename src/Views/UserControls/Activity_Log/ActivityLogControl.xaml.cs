@@ -64,10 +64,9 @@ namespace LanvaRen.Views.UserControls.Activity_Log
                         { "Files",6 },
                     };
                         // An unknown member path leaves every column's arrow unchanged.
-                        if (Headernames.TryGetValue(sortMemberPath, out int press))
+                        if (Headernames.TryGetValue(sortMemberPath, out int columnIndex))
                         {
-                            ListSortDirection SortDirection = sortDirection == "Descending" ? ListSortDirection.Descending : ListSortDirection.Ascending;
-                            logDataGrid.Columns[press].SortDirection = SortDirection;
+                            logDataGrid.Columns[columnIndex].SortDirection = sortDirection == "Descending" ? ListSortDirection.Descending : ListSortDirection.Ascending;
                         }
                     }), null);
                 }
@@ -100,14 +99,14 @@ namespace LanvaRen.Views.UserControls.Activity_Log
         {
             try
             {
-                var selectedTextBlock = sender as TextBox;
+                var selectedTextBox = sender as TextBox;
 
 
                 // Empty text leaves the clipboard unchanged. The XAML wires this to left button up
                 // on both text boxes, so a plain left click copies the whole box.
-                if (!string.IsNullOrEmpty(selectedTextBlock.Text))
+                if (!string.IsNullOrEmpty(selectedTextBox.Text))
                 {
-                    Clipboard.SetText(selectedTextBlock.Text);
+                    Clipboard.SetText(selectedTextBox.Text);
                 }
             }
             catch (Exception)
@@ -141,10 +140,10 @@ namespace LanvaRen.Views.UserControls.Activity_Log
                                 // contains "backup" (case-insensitive) is selected; with no such
                                 // run the first item, the newest overall, is taken, or null on an
                                 // empty list.
-                                if (viewModel.LogItems.Where(ActivityLogWindowDetails => ActivityLogWindowDetails.Operation.ToLower().Contains("backup")).Count() > 0)
+                                if (viewModel.LogItems.Where(logItem => logItem.Operation.ToLower().Contains("backup")).Count() > 0)
                                 {
                                     viewModel.SelectedLogItem = viewModel.LogItems
-                                               .Where(ActivityLogWindowDetails => ActivityLogWindowDetails.Operation.ToLower().Contains("backup"))
+                                               .Where(logItem => logItem.Operation.ToLower().Contains("backup"))
                                                .OrderByDescending(item => item.DateTime)
                                                .FirstOrDefault();
 
@@ -177,21 +176,21 @@ namespace LanvaRen.Views.UserControls.Activity_Log
         /// </summary>
         private void TextBox_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            TextBox jsonTextBox = (TextBox)sender;
+            TextBox textBox = (TextBox)sender;
 
             if (e.ClickCount == 3)
             {
                 // Get the line at the caret
-                int lineIndex = jsonTextBox.GetLineIndexFromCharacterIndex(jsonTextBox.SelectionStart);
+                int lineIndex = textBox.GetLineIndexFromCharacterIndex(textBox.SelectionStart);
 
                 // Get the starting character index of the line
-                int startIndex = jsonTextBox.GetCharacterIndexFromLineIndex(lineIndex);
+                int startIndex = textBox.GetCharacterIndexFromLineIndex(lineIndex);
 
                 // Get the ending character index of the line
-                int lineLength = jsonTextBox.GetLineLength(lineIndex);
+                int lineLength = textBox.GetLineLength(lineIndex);
 
                 // Select the text within the line
-                jsonTextBox.Select(startIndex, lineLength);
+                textBox.Select(startIndex, lineLength);
             }
         }
 
@@ -247,17 +246,17 @@ namespace LanvaRen.Views.UserControls.Activity_Log
                 {
                     // Every column is visited, so when several carry a direction the last one in
                     // column order is what gets stored.
-                    foreach (var header in logDataGrid.Columns)
+                    foreach (var column in logDataGrid.Columns)
                     {
-                        if (header.SortDirection == ListSortDirection.Ascending)
+                        if (column.SortDirection == ListSortDirection.Ascending)
                         {
                             viewModel.SelectedSortDirection = ListSortDirection.Ascending.ToString();
-                            viewModel.SelectedSortMemberPath = header.SortMemberPath;
+                            viewModel.SelectedSortMemberPath = column.SortMemberPath;
                         }
-                        else if (header.SortDirection == ListSortDirection.Descending)
+                        else if (column.SortDirection == ListSortDirection.Descending)
                         {
                             viewModel.SelectedSortDirection = ListSortDirection.Descending.ToString();
-                            viewModel.SelectedSortMemberPath = header.SortMemberPath;
+                            viewModel.SelectedSortMemberPath = column.SortMemberPath;
                         }
 
                     }
