@@ -110,7 +110,7 @@ namespace LanvaRen.ViewModels.FolderSelection
             ObjUtil.Write_Trace("Saving Map Drive Details");
 
             string objinputxml = string.Empty;
-            string objinputxml1 = string.Empty;
+            string allItemsXml = string.Empty;
             string oUncXml = string.Empty;
             string spwd = string.Empty;
             string szUNCContent = string.Empty;
@@ -143,7 +143,7 @@ namespace LanvaRen.ViewModels.FolderSelection
                     // Each value is escaped on its own, so quotes and angle brackets in a user
                     // name stay inside its attribute.
                     objinputxml = "<item drive=\"" + sDriveType + "\" unc=\"" + DirectoryHelper.EscapeAttribute(sUNCPath) + "\" username=\"" + DirectoryHelper.EscapeAttribute(strUsername) + "\" password=\"" + spwd + "\" currentuse=\"1\"/>";
-                    objinputxml1 = objinputxml;
+                    allItemsXml = objinputxml;
                     oUncXml = AppPath + IBCOMMON + "\\" + "UNCIMDet.txt";
                     szimFilelist = ObjUtil.APPDATA_PATH + IBCOMMON + "\\" + "UncPath.txt";
                     // Both files are read into memory here and each is deleted only just before
@@ -183,19 +183,19 @@ namespace LanvaRen.ViewModels.FolderSelection
                                 // The stored password is copied still encrypted; attribute values
                                 // come back unescaped from the reader and are escaped again here.
                                 // A missing attribute is written back empty.
-                                string encryptedpwd = "<item drive=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("drive")?.Trim()) + "\" unc=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("unc")?.Trim()) + "\" username=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("username")?.Trim()) + "\" password=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("password")?.Trim()) + "\" currentuse=\"0\"/>";
-                                objinputxml1 += Environment.NewLine + encryptedpwd;
+                                string keptItemXml = "<item drive=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("drive")?.Trim()) + "\" unc=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("unc")?.Trim()) + "\" username=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("username")?.Trim()) + "\" password=\"" + DirectoryHelper.EscapeAttribute(reader.GetAttribute("password")?.Trim()) + "\" currentuse=\"0\"/>";
+                                allItemsXml += Environment.NewLine + keptItemXml;
                             }
                         }
                     }
-                    // objinputxml1 always starts from objinputxml, so this fallback only matters
+                    // allItemsXml always starts from objinputxml, so this fallback only matters
                     // if both are empty.
-                    if (String.IsNullOrEmpty(objinputxml1))
+                    if (String.IsNullOrEmpty(allItemsXml))
                     {
-                        objinputxml1 = objinputxml;
+                        allItemsXml = objinputxml;
                     }
                     Util.DeleteFileEx(oUncXml);
-                    ObjUtil.WriteFile_Append(AppPath + IBCOMMON + "\\", "UNCIMDet.txt", objinputxml1, Encoding.Unicode, false);
+                    ObjUtil.WriteFile_Append(AppPath + IBCOMMON + "\\", "UNCIMDet.txt", allItemsXml, Encoding.Unicode, false);
                     ObjUtil.Write_Trace("NetworkView.SaveMapDetails: Details saved to file " + oUncXml);
                 }
             }

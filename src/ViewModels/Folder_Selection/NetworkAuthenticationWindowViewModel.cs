@@ -107,7 +107,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                     // keeps it from reading a result the worker never set.
                     loadThread.Abort();
                     System.Windows.Forms.Application.DoEvents();
-                    SecureFile.WriteAllText(ObjUtil.APPDATA_PATH + IBCOMMON + "\\MapTrmn.txt", ("3"));
+                    SecureFile.WriteAllText(ObjUtil.APPDATA_PATH + IBCOMMON + "\\MapTrmn.txt", "3");
                 }
                 closed = true;
                 if (parameter is Window o)
@@ -130,18 +130,17 @@ namespace LanvaRen.ViewModels.Folder_Selection
                 if (obj != null)
                 {
                     ValidateButtonEnabled = false;
-                    bool Connectionstatus = false;
+                    bool cancelled = false;
                     ErrorMesg = string.Empty;
                     IsLoadingVisible = true;
                     NetworkCredentialsEnabled = false;
                     Username = Username?.Trim();
-                    PasswordBox pass = (PasswordBox)obj;
-                    string password = pass.Password;
+                    string password = ((PasswordBox)obj).Password;
                     // The placeholder text counts as empty, so the user gets the same prompt as
                     // for a blank name.
                     if (string.IsNullOrEmpty(Username) || Username == "domain\\username")
                     {
-                        (ErrorMesg) = "Enter host username.";
+                        ErrorMesg = "Enter host username.";
                         NetworkCredentialsEnabled = true;
                         IsLoadingVisible = false;
                         ValidateButtonEnabled = true;
@@ -151,7 +150,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                     // Username was trimmed above, so this only repeats the earlier empty check.
                     if (string.IsNullOrEmpty(Username?.Trim()))
                     {
-                        (ErrorMesg) = "Enter host correct username.";
+                        ErrorMesg = "Enter host correct username.";
                         NetworkCredentialsEnabled = true;
                         IsLoadingVisible = false;
                         ValidateButtonEnabled = true;
@@ -161,7 +160,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                     }
                     if (string.IsNullOrEmpty(password))
                     {
-                        (ErrorMesg) = "Enter host password.";
+                        ErrorMesg = "Enter host password.";
                         NetworkCredentialsEnabled = true;
                         IsLoadingVisible = false;
                         ValidateButtonEnabled = true;
@@ -173,7 +172,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                     // gets sent.
                     if (string.IsNullOrEmpty(password?.Trim()))
                     {
-                        (ErrorMesg) = "Enter host correct password.";
+                        ErrorMesg = "Enter host correct password.";
                         NetworkCredentialsEnabled = true;
                         IsLoadingVisible = false;
                         ValidateButtonEnabled = true;
@@ -212,7 +211,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                         if (File.Exists(ObjUtil.APPDATA_PATH + IBCOMMON + "\\MapTrmn.txt"))
                         {
                             ObjUtil.Write_UITrace("CredentialsForNetwork: Constants.MapTerminationFile File Exists terminating thread");
-                            Connectionstatus = true;
+                            cancelled = true;
                             break;
                         }
                         Thread.Sleep(100);
@@ -220,7 +219,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                     }
 
                     // On cancel the controls are left disabled, since the window is being closed.
-                    if (Connectionstatus || closed)
+                    if (cancelled || closed)
                     {
                         Thread.Sleep(100);
                         System.Windows.Forms.Application.DoEvents();

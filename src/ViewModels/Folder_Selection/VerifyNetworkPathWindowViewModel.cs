@@ -288,8 +288,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                             {
                                 UNCPath = UNC_Json_Existing_Drive.UNCPath.Trim();
                                 Username = UNC_Json_Existing_Drive.UserName.Trim();
-                                var password = UNC_Json_Existing_Drive.Password.Trim();
-                                OnVerifypswdPathChanged(this, password);
+                                OnVerifypswdPathChanged(this, UNC_Json_Existing_Drive.Password.Trim());
                             }
                         }                        
                     }                    
@@ -367,8 +366,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                 // the credentials before connecting.
                 if (isNewValidation)
                 {
-                    bool validationSuccess = ValidateInput(UNCPath, Username, Password);
-                    if (!validationSuccess)
+                    if (!ValidateInput(UNCPath, Username, Password))
                     {
                         IsProgressVisible = false;
                         IsValidateBtnEnabled = true;
@@ -780,7 +778,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
             Util.CurrentUser(objUtil.APPDATA_PATH);
             objUtil.Write_UITrace("Saving Map Drive Details");
             string FilePath = string.Empty;
-            string FilePath1 = string.Empty;
+            string uncPathFilePath = string.Empty;
             string pwd = string.Empty;
             string oldXML = string.Empty;
             string unListedxmls = string.Empty;
@@ -808,7 +806,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                 // be read back with XmlReader.
                 unListedxmls = "<item drive=\"" + strDriveValue + "\" unc=\"" + DirectoryHelper.EscapeAttribute(serverName) + "\" username=\"" + DirectoryHelper.EscapeAttribute(strUsername) + "\" password=\"" + pwd + "\"" + " currentuse=\"1\"/>";
                 FilePath = objUtil.APPDATA_PATH + IBCOMMON + "\\" + "UNCIMDet.txt";
-                FilePath1 = objUtil.APPDATA_PATH + IBCOMMON + "\\" + "UncPath.txt";
+                uncPathFilePath = objUtil.APPDATA_PATH + IBCOMMON + "\\" + "UncPath.txt";
                 // Both files are read here and fully rewritten below; each is deleted only just
                 // before it is written, so an error in between leaves the earlier entries.
                 if (System.IO.File.Exists(FilePath))
@@ -833,7 +831,7 @@ namespace LanvaRen.ViewModels.Folder_Selection
                         UNCItemList.Add(newPath.EndsWith("\\") ? newPath : newPath + "\\");
                     }
                 }
-                IDComponent.Utility.Util.DeleteFileEx(FilePath1);
+                IDComponent.Utility.Util.DeleteFileEx(uncPathFilePath);
                 objUtil.WriteFile_Append(objUtil.APPDATA_PATH + IBCOMMON + "\\", "UncPath.txt", string.Join(";", UNCItemList), new System.Text.UnicodeEncoding(), false);
                 foreach (string gridItemValue in gridItemValues)
                 {

@@ -95,10 +95,10 @@ namespace LanvaRen.ViewModels.Utility
                     {
                         XmlReader reader = XmlReader.Create(new StringReader(v));
                         reader.Read();
-                        string uncunc = reader.GetAttribute("unc")?.Trim();
+                        string unc = reader.GetAttribute("unc")?.Trim();
                         // Entries on the removed share root are skipped; the comparison is
                         // case-sensitive, unlike the UncPath.txt match above.
-                        if (uncunc != unc1stLocation)
+                        if (unc != unc1stLocation)
                         {
                             // Rebuilds every kept entry with escaped attribute values and resets
                             // currentuse to 0; a missing attribute is written back empty.
@@ -136,8 +136,8 @@ namespace LanvaRen.ViewModels.Utility
             folders = new Dictionary<string, string>();
             files = new Dictionary<string, string>();
             string localFilePath = path;
-            // Milliseconds despite the name: the wait below stops after 3 seconds.
-            int timeoutSec = 3000;
+            // The wait below stops after 3 seconds.
+            int timeoutMs = 3000;
 
             if (!localFilePath.EndsWith("\\"))
             {
@@ -169,7 +169,7 @@ namespace LanvaRen.ViewModels.Utility
                 // Pumps Windows Forms messages while FindFirstFile runs so the UI stays
                 // responsive; on timeout the task keeps running, so false is returned and the
                 // handle it opens later is closed when it ends.
-                while (!task.IsCompleted && sw.ElapsedMilliseconds < timeoutSec)
+                while (!task.IsCompleted && sw.ElapsedMilliseconds < timeoutMs)
                 {
                     System.Windows.Forms.Application.DoEvents();
 

@@ -27,7 +27,7 @@ namespace LanvaRen.Views.Windows.NetworkPathBox
             this.DataContext = VerifyNetworkPathWindowVM;
             // All handlers are attached before NetworkPath_Load so events raised while loading
             // reach the window.
-            VerifyNetworkPathWindowVM.OnVerifypswdPathChanged += VerifyNetworkPathWindowVM_OnVerifypswdPathChanged1;
+            VerifyNetworkPathWindowVM.OnVerifypswdPathChanged += VerifyNetworkPathWindowVM_OnVerifypswdPathChanged;
             VerifyNetworkPathWindowVM.CloseNetworkPopup += VerifyNetworkPathWindowVM_CloseNetworkPopup;
             VerifyNetworkPathWindowVM.UpdateClosedStatus += VerifyNetworkPathWindowVM_UpdateClosedStatus;
             VerifyNetworkPathWindowVM.FocusUncPath += VerifyNetworkPathWindowVM_FocusUncPath;
@@ -80,7 +80,7 @@ namespace LanvaRen.Views.Windows.NetworkPathBox
             this.Owner.IsEnabled = true;
         }
 
-        private void VerifyNetworkPathWindowVM_OnVerifypswdPathChanged1(object sender, string e)
+        private void VerifyNetworkPathWindowVM_OnVerifypswdPathChanged(object sender, string e)
         {
             passwordBox.Password = e;
             // Both password fields are set together so the hidden and visible views agree
