@@ -79,7 +79,7 @@ namespace LanvaRen.Views.UserControls.Tree_View
                 }
                 foreach (var childOfChild in FindVisualChildren<T>(child))
                 {
-                    if (((UIElement)childOfChild).IsVisible)
+                    if (childOfChild.IsVisible)
                     {
                         yield return childOfChild;
                     }
@@ -576,7 +576,7 @@ namespace LanvaRen.Views.UserControls.Tree_View
             {
                 // By the time the mouse button comes up, the press has already focused the clicked
                 // item. If no visible item is focused, SelectedTreeItem becomes null.
-                var selectedTreeViewItem = (TreeViewItem)FindVisualChildren<TreeViewItem>(Custom_TreeView).FirstOrDefault(item => item.IsFocused);
+                var selectedTreeViewItem = FindVisualChildren<TreeViewItem>(Custom_TreeView).FirstOrDefault(item => item.IsFocused);
                 SelectedTreeItem = selectedTreeViewItem?.DataContext as DirectoryNodeViewModel;
             }
             catch
@@ -598,14 +598,14 @@ namespace LanvaRen.Views.UserControls.Tree_View
                 // The match ignores case and trailing backslashes, so "C:\Data\" matches
                 // "c:\data". Only items FindVisualChildren yields are searched, so nodes under a
                 // collapsed parent are not found.
-                var selectedTreeViewItem = (TreeViewItem)FindVisualChildren<TreeViewItem>(Custom_TreeView).FirstOrDefault(item => (item.Header as DirectoryNodeViewModel).FullPath.ToLower().TrimEnd('\\') == path.ToLower().TrimEnd('\\'));
+                var selectedTreeViewItem = FindVisualChildren<TreeViewItem>(Custom_TreeView).FirstOrDefault(item => (item.Header as DirectoryNodeViewModel).FullPath.ToLower().TrimEnd('\\') == path.ToLower().TrimEnd('\\'));
                 if (selectedTreeViewItem != null)
                 {
                     selectedTreeViewItem?.BringIntoView();
-                    var convertFromString = (Color)ColorConverter.ConvertFromString("#CCE8FF");
+                    var highlightColor = (Color)ColorConverter.ConvertFromString("#CCE8FF");
                     // This highlight stays until the next left-button release on the control,
                     // which resets the background to transparent.
-                    selectedTreeViewItem.Background = new SolidColorBrush(convertFromString);
+                    selectedTreeViewItem.Background = new SolidColorBrush(highlightColor);
                     this.highlightedNode = selectedTreeViewItem;
                     this.highlightedNode.Focus();
                     // With onlyHighLight, the item is focused and shown, but SelectedTreeItem
